@@ -1,0 +1,92 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Melnotro.Sdk.FormatToolkit
+{
+    [ComImport, Guid("F2324EFB-B371-4575-AF3A-3338AEB35FEB")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IPcbPrimitivesViaObject
+    {
+        short GetComponentGroup();
+        short GetCoordinateGroup();
+        short GetDimensionGroup();
+        short GetFlags();
+        int GetIndexComponentOwner();
+        int GetLayer();
+        string GetLayerAsString();
+        int GetLayerV7();
+        short GetNetGroup();
+        short GetPolygonGroup();
+        byte GetPrimetiveType();
+        void SetComponentGroup(short argValue);
+        void SetCoordinateGroup(short argValue);
+        void SetDimensionGroup(short argValue);
+        void SetFlags(short argValue);
+        void SetIndexComponentOwner(int argIndex);
+        void SetLayer(int argLayer);
+        void SetLayerAsString(string argLayerAsString);
+        void SetLayerV7(int argLayer);
+        void SetNetGroup(short argValue);
+        void SetPolygonGroup(short argValue);
+        int GetHighLayer();
+        int GetHighLayerV7();
+        int GetHoleSize();
+        int GetLowLayer();
+        int GetLowLayerV7();
+        int GetPadCachePasteMaskExpansion();
+        int GetPadCachePasteMaskExpansionValid();
+        byte GetPadCachePlaneConnectionStyle();
+        int GetPadCachePlaneConnectionStyleValid();
+        int GetPadCachePlanes();
+        int GetPadCachePlanesValid();
+        int GetPadCachePowerPlaneClearance();
+        int GetPadCachePowerPlaneClearanceValid();
+        int GetPadCachePowerPlaneReliefExpansion();
+        int GetPadCachePowerPlaneReliefExpansionValid();
+        int GetPadCacheReliefAirGap();
+        int GetPadCacheReliefAirGapValid();
+        int GetPadCacheReliefConductorWidth();
+        int GetPadCacheReliefConductorWidthValid();
+        int GetPadCacheReliefEntries();
+        int GetPadCacheReliefEntriesValid();
+        int GetPadCacheSolderMaskExpansion();
+        int GetPadCacheSolderMaskExpansionValid();
+        byte GetPadCacheStackSizes(int argLayer);
+        byte GetPadMode();
+        byte GetSelectionMemoryFlags();
+        int GetSize();
+        int GetUnionIndex();
+        int Getx();
+        int Gety();
+        void SetHighLayer(int argLayer);
+        void SetHighLayerV7(int argLayer);
+        void SetHoleSize(int argValue);
+        void SetLowLayer(int argLayer);
+        void SetLowLayerV7(int argLayer);
+        void SetPadCachePasteMaskExpansion(int argValue);
+        void SetPadCachePasteMaskExpansionValid(int argValue);
+        void SetPadCachePlaneConnectionStyle(byte argValue);
+        void SetPadCachePlaneConnectionStyleValid(int argValue);
+        void SetPadCachePlanes(int argValue);
+        void SetPadCachePlanesValid(int argValue);
+        void SetPadCachePowerPlaneClearance(int argValue);
+        void SetPadCachePowerPlaneClearanceValid(int argValue);
+        void SetPadCachePowerPlaneReliefExpansion(int argValue);
+        void SetPadCachePowerPlaneReliefExpansionValid(int argValue);
+        void SetPadCacheReliefAirGap(int argValue);
+        void SetPadCacheReliefAirGapValid(int argValue);
+        void SetPadCacheReliefConductorWidth(int argValue);
+        void SetPadCacheReliefConductorWidthValid(int argValue);
+        void SetPadCacheReliefEntries(int argValue);
+        void SetPadCacheReliefEntriesValid(int argValue);
+        void SetPadCacheSolderMaskExpansion(int argValue);
+        void SetPadCacheSolderMaskExpansionValid(int argValue);
+        void SetPadCacheStackSizes(int argLayer, int argValue);
+        void SetPadMode(byte argValue);
+        void SetSelectionMemoryFlags(byte argValue);
+        void SetSize(int argValue);
+        void SetUnionIndex(int argValue);
+        void Setx(int argValue);
+        void Sety(int argValue);
+    };
+}

@@ -1,0 +1,105 @@
+namespace Melnotro.Sdk.FormatToolkit {
+    using System.Runtime.InteropServices;
+    using System;
+
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("BF763D69-3B0D-4EDA-B1C8-E54FB07B7147")]
+    public interface ISchOpenBusDesignatorProperties
+    {
+        ushort GetGeneralField(); 
+        ushort GetGeneralField2(); 
+        bool GetIgnoreOnLoad();  
+        Int32 GetIndexAtDeletion(); 
+        Int32 GetIndexInSheetForSave(); 
+        bool GetIsAccessible();  
+        bool GetIsEditable(); 
+        Int32 GetLongGeneralField(); 
+        Int32 GetLongGeneralField2(); 
+        ISchBasicContainerProperties GetObject(Int32 argIndex); 
+        byte GetObjectID(); 
+        Int32 GetObjectsCount(); 
+        Int32 GetOwnerIndexForSave(); 
+        bool GetOwnerIndexForSaveAdditionalList(); 
+        void SetGeneralField(ushort argValue); 
+        void SetGeneralField2(ushort argValue); 
+        void SetIgnoreOnLoad(bool argValue); 
+        void SetIndexAtDeletion(Int32 argValue); 
+        void SetIndexInSheetForSave(Int32 argValue); 
+        void SetIsAccessible(bool argValue); 
+        void SetIsEditable(bool argValue); 
+        void SetLongGeneralField(Int32 argValue); 
+        void SetLongGeneralField2(Int32 argValue); 
+        void SetObjectID(byte argValue); 
+        void SetOwnerIndexForSave(Int32 argValue); 
+        void SetOwnerIndexForSaveAdditionalList(bool argValue);  
+        Int32 GetAreaColor(); 
+        Int32 GetColor();
+        bool GetCompilationMasked(); 
+        bool GetDimmed(); 
+        bool GetDisabled(); 
+        bool GetDisplayError(); 
+        bool GetEnableAddToHotSpots(); 
+        bool GetEnableDraw(); 
+        Int32 GetErrorColor(); 
+        byte GetErrorKind(); 
+        string GetErrorString(); 
+        bool GetGraphicallyLocked(); 
+        string GetLiveHighlightValue(); 
+        byte GetOwnerPartDisplayMode(); 
+        Int32 GetOwnerPartId(); 
+        bool GetSelection(); 
+        byte GetSelectionMemoryFlags(); 
+        bool GetThickened(); 
+        Int32 GetUnionIndex(); 
+        void SetAreaColor(Int32 argValue);
+        void SetColor(Int32 argValue); 
+        void SetCompilationMasked(bool argValue); 
+        void SetDimmed(bool argValue); 
+        void SetDisabled(bool argValue); 
+        void SetDisplayError(bool argValue); 
+        void SetEnableAddToHotSpots(bool argValue);
+        void SetEnableDraw(bool argValue); 
+        void SetErrorColor(Int32 argValue); 
+        void SetErrorKind(byte argValue); 
+        void SetErrorString(string argValue); 
+        void SetGraphicallyLocked(bool argValue); 
+        void SetLiveHighlightValue(string argValue); 
+        void SetOwnerPartDisplayMode(byte argValue); 
+        void SetOwnerPartId(Int32 argValue); 
+        void SetSelection(bool argValue); 
+        void SetSelectionMemoryFlags(byte argValue); 
+        void SetThickened(bool argValue); 
+        void SetUnionIndex(Int32 argValue);  
+        Int32 GetFontId(); 
+        bool GetIsDisplayStringOverridden(); 
+        bool GetIsMirrored(); 
+        bool GetIsMouseOver(); 
+        byte GetJustification(); 
+        byte GetOrientation(); 
+        string GetOverrideDisplayString(); 
+        string GetSuperscriptString(); 
+        string GetText(); 
+        Int32 GetXSize(); 
+        Int32 GetYSize(); 
+        void SetFontId(Int32 argValue); 
+        void SetIsDisplayStringOverridden(bool argValue); 
+        void SetIsMirrored(bool argValue);
+        void SetIsMouseOver(bool argValue); 
+        void SetJustification(byte argValue); 
+        void SetOrientation(byte argValue); 
+        void SetOverrideDisplayString(string argValue); 
+        void SetSuperscriptString(string argValue); 
+        void SetText(string argValue); 
+        void SetXSize(Int32 argValue); 
+        void SetYSize(Int32 argValue);  
+        bool GetAutoposition(); 
+        bool GetIsHidden(); 
+        byte GetTextHorzAnchor();        
+        byte GetTextVertAnchor(); 
+        void SetAutoposition(bool argValue); 
+        void SetIsHidden(bool argValue); 
+        void SetTextHorzAnchor(byte argValue); 
+        void SetTextVertAnchor(byte argValue);
+    }
+}

@@ -1,0 +1,85 @@
+namespace Melnotro.Sdk.FormatToolkit {
+    using System;
+    using System.Runtime.InteropServices;
+
+    [ComImport]
+    [Guid("B9B45026-4FC9-4A23-A35C-24E4A6149478")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface ISchPieProperties
+    {
+        ushort GetGeneralField();
+        ushort GetGeneralField2();
+        bool GetIgnoreOnLoad();
+        int GetIndexAtDeletion();
+        int GetIndexInSheetForSave();
+        bool GetIsAccessible();
+        bool GetIsEditable();
+        int GetLongGeneralField();
+        int GetLongGeneralField2();
+        ISchBasicContainerProperties GetObject(int argIndex);
+        byte GetObjectID();
+        int GetObjectsCount();
+        int GetOwnerIndexForSave();
+        bool GetOwnerIndexForSaveAdditionalList();
+        void SetGeneralField(ushort argValue);
+        void SetGeneralField2(ushort argValue);
+        void SetIgnoreOnLoad(bool argValue);
+        void SetIndexAtDeletion(int argValue);
+        void SetIndexInSheetForSave(int argValue);
+        void SetIsAccessible(bool argValue);
+        void SetIsEditable(bool argValue);
+        void SetLongGeneralField(int argValue);
+        void SetLongGeneralField2(int argValue);
+        void SetObjectID(byte argValue);
+        void SetOwnerIndexForSave(int argValue);
+        void SetOwnerIndexForSaveAdditionalList(bool argValue);
+        int GetAreaColor();
+        int GetColor();
+        bool GetCompilationMasked();
+        bool GetDimmed();
+        bool GetDisabled();
+        bool GetDisplayError();
+        bool GetEnableAddToHotSpots();
+        bool GetEnableDraw();
+        int GetErrorColor();
+        byte GetErrorKind();
+        string GetErrorString();
+        bool GetGraphicallyLocked();
+        string GetLiveHighlightValue();
+        byte GetOwnerPartDisplayMode();
+        int GetOwnerPartId();
+        bool GetSelection();
+        byte GetSelectionMemoryFlags();
+        bool GetThickened();
+        int GetUnionIndex();
+        void SetAreaColor(int argValue);
+        void SetColor(int argValue);
+        void SetCompilationMasked(bool argValue);
+        void SetDimmed(bool argValue);
+        void SetDisabled(bool argValue);
+        void SetDisplayError(bool argValue);
+        void SetEnableAddToHotSpots(bool argValue);
+        void SetEnableDraw(bool argValue);
+        void SetErrorColor(int argValue);
+        void SetErrorKind(byte argValue);
+        void SetErrorString(string argValue);
+        void SetGraphicallyLocked(bool argValue);
+        void SetLiveHighlightValue(string argValue);
+        void SetOwnerPartDisplayMode(byte argValue);
+        void SetOwnerPartId(int argValue);
+        void SetSelection(bool argValue);
+        void SetSelectionMemoryFlags(byte argValue);
+        void SetThickened(bool argValue);
+        void SetUnionIndex(int argValue);
+        double GetEndAngle();
+        byte GetLineWidth();
+        int GetRadius();
+        double GetStartAngle();
+        void SetEndAngle(double argValue);
+        void SetLineWidth(byte argValue);
+        void SetRadius(int argValue);
+        void SetStartAngle(double argValue);
+        bool GetIsSolid();
+        void SetIsSolid(bool argValue);
+    }
+}

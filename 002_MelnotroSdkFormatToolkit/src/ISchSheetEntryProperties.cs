@@ -1,0 +1,107 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Melnotro.Sdk.FormatToolkit
+{
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("4A29F768-C6B7-4B18-8DF0-4EFB3BC684CE")]
+    public interface ISchSheetEntryProperties
+    {
+        ushort GetGeneralField();
+        ushort GetGeneralField2();
+        bool GetIgnoreOnLoad();
+        int GetIndexAtDeletion();
+        int GetIndexInSheetForSave();
+        bool GetIsAccessible();
+        bool GetIsEditable();
+        int GetLongGeneralField();
+        int GetLongGeneralField2();
+        ISchBasicContainerProperties GetObject(int argIndex);
+        byte GetObjectID();
+        int GetObjectsCount();
+        int GetOwnerIndexForSave();
+        bool GetOwnerIndexForSaveAdditionalList();
+        void SetGeneralField(ushort argValue);
+        void SetGeneralField2(ushort argValue);
+        void SetIgnoreOnLoad(bool argValue);
+        void SetIndexAtDeletion(int argValue);
+        void SetIndexInSheetForSave(int argValue);
+        void SetIsAccessible(bool argValue);
+        void SetIsEditable(bool argValue);
+        void SetLongGeneralField(int argValue);
+        void SetLongGeneralField2(int argValue);
+        void SetObjectID(byte argValue);
+        void SetOwnerIndexForSave(int argValue);
+        void SetOwnerIndexForSaveAdditionalList(bool argValue);
+
+        int GetAreaColor();
+        int GetColor();
+        bool GetCompilationMasked();
+        bool GetDimmed();
+        bool GetDisabled();
+        bool GetDisplayError();
+        bool GetEnableAddToHotSpots();
+        bool GetEnableDraw();
+        int GetErrorColor();
+        byte GetErrorKind();
+        string GetErrorString();
+        bool GetGraphicallyLocked();
+        string GetLiveHighlightValue();
+        byte GetOwnerPartDisplayMode();
+        int GetOwnerPartId();
+        bool GetSelection();
+        byte GetSelectionMemoryFlags();
+        bool GetThickened();
+        int GetUnionIndex();
+        void SetAreaColor(int argValue);
+        void SetColor(int argValue);
+        void SetCompilationMasked(bool argValue);
+        void SetDimmed(bool argValue);
+        void SetDisabled(bool argValue);
+        void SetDisplayError(bool argValue);
+        void SetEnableAddToHotSpots(bool argValue);
+        void SetEnableDraw(bool argValue);
+        void SetErrorColor(int argValue);
+        void SetErrorKind(byte argValue);
+        void SetErrorString(string argValue);
+        void SetGraphicallyLocked(bool argValue);
+        void SetLiveHighlightValue(string argValue);
+        void SetOwnerPartDisplayMode(byte argValue);
+        void SetOwnerPartId(int argValue);
+        void SetSelection(bool argValue);
+        void SetSelectionMemoryFlags(byte argValue);
+        void SetThickened(bool argValue);
+        void SetUnionIndex(int argValue);
+
+        int GetDistanceFromTop();
+        string GetHarnessType();
+        bool GetHarnessTypeInferred();
+        bool GetIsHarnessObject();
+        string GetName();
+        string GetOverrideDisplayString();
+        byte GetSide();
+        int GetTextColor();
+        int GetTextFontID();
+        string GetTextStyle();
+        void SetDistanceFromTop(int argValue);
+        void SetHarnessType(string argValue);
+        void SetHarnessTypeInferred(bool argValue);
+        void SetIsHarnessObject(bool argValue);
+        void SetName(string argValue);
+        void SetOverrideDisplayString(string argValue);
+        void SetSide(byte argValue);
+        void SetTextColor(int argValue);
+        void SetTextFontID(int argValue);
+        void SetTextStyle(string argValue);
+
+        string GetArrowKind();
+        int GetHarnessColor();
+        byte GetIOType();
+        byte GetStyle();
+        void SetArrowKind(string argValue);
+        void SetHarnessColor(int argValue);
+        void SetIOType(byte argValue);
+        void SetStyle(byte argValue);
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Melnotro.Sdk.FormatToolkit
+{
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("D5210402-1AE9-4864-97FB-5D345F161EF8")]
+    public interface ISchSheetNameProperties
+    {
+        ushort GetGeneralField();
+        ushort GetGeneralField2();
+        bool GetIgnoreOnLoad();
+        int GetIndexAtDeletion();
+        int GetIndexInSheetForSave();
+        bool GetIsAccessible();
+        bool GetIsEditable();
+        int GetLongGeneralField();
+        int GetLongGeneralField2();
+        ISchBasicContainerProperties GetObject(int argIndex);
+        byte GetObjectID();
+        int GetObjectsCount();
+        int GetOwnerIndexForSave();
+        bool GetOwnerIndexForSaveAdditionalList();
+        void SetGeneralField(ushort argValue);
+        void SetGeneralField2(ushort argValue);
+        void SetIgnoreOnLoad(bool argValue);
+        void SetIndexAtDeletion(int argValue);
+        void SetIndexInSheetForSave(int argValue);
+        void SetIsAccessible(bool argValue);
+        void SetIsEditable(bool argValue);
+        void SetLongGeneralField(int argValue);
+        void SetLongGeneralField2(int argValue);
+        void SetObjectID(byte argValue);
+        void SetOwnerIndexForSave(int argValue);
+        void SetOwnerIndexForSaveAdditionalList(bool argValue);
+
+        int GetAreaColor();
+        int GetColor();
+        bool GetCompilationMasked();
+        bool GetDimmed();
+        bool GetDisabled();
+        bool GetDisplayError();
+        bool GetEnableAddToHotSpots();
+        bool GetEnableDraw();
+        int GetErrorColor();
+        byte GetErrorKind();
+        string GetErrorString();
+        bool GetGraphicallyLocked();
+        string GetLiveHighlightValue();
+        byte GetOwnerPartDisplayMode();
+        int GetOwnerPartId();
+        bool GetSelection();
+        byte GetSelectionMemoryFlags();
+        bool GetThickened();
+        int GetUnionIndex();
+        void SetAreaColor(int argValue);
+        void SetColor(int argValue);
+        void SetCompilationMasked(bool argValue);
+        void SetDimmed(bool argValue);
+        void SetDisabled(bool argValue);
+        void SetDisplayError(bool argValue);
+        void SetEnableAddToHotSpots(bool argValue);
+        void SetEnableDraw(bool argValue);
+        void SetErrorColor(int argValue);
+        void SetErrorKind(byte argValue);
+        void SetErrorString(string argValue);
+        void SetGraphicallyLocked(bool argValue);
+        void SetLiveHighlightValue(string argValue);
+        void SetOwnerPartDisplayMode(byte argValue);
+        void SetOwnerPartId(int argValue);
+        void SetSelection(bool argValue);
+        void SetSelectionMemoryFlags(byte argValue);
+        void SetThickened(bool argValue);
+        void SetUnionIndex(int argValue);
+
+        int GetFontId();
+        bool GetIsDisplayStringOverridden();
+        bool GetIsMirrored();
+        bool GetIsMouseOver();
+        byte GetJustification();
+        byte GetOrientation();
+        string GetOverrideDisplayString();
+        string GetSuperscriptString();
+        string GetText();
+        int GetXSize();
+        int GetYSize();
+        void SetFontId(int argValue);
+        void SetIsDisplayStringOverridden(bool argValue);
+        void SetIsMirrored(bool argValue);
+        void SetIsMouseOver(bool argValue);
+        void SetJustification(byte argValue);
+        void SetOrientation(byte argValue);
+        void SetOverrideDisplayString(string argValue);
+        void SetSuperscriptString(string argValue);
+        void SetText(string argValue);
+        void SetXSize(int argValue);
+        void SetYSize(int argValue);
+
+        bool GetAutoposition();
+        bool GetIsHidden();
+        byte GetTextHorzAnchor();
+        byte GetTextVertAnchor();
+        void SetAutoposition(bool argValue);
+        void SetIsHidden(bool argValue);
+        void SetTextHorzAnchor(byte argValue);
+        void SetTextVertAnchor(byte argValue);
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+
+namespace SearchEngine
+{
+    public static class Extensions
+    {
+        public const string c_facet_suffix = "DD420E8DDD8B445E911A0601BB2B6D53";
+        public const string c_dataField_suffix = "C623975962814A5FAAD7FA1CD85DA0DB";
+        public const string c_field_Text = "TextC623975962814A5FAAD7FA1CD85DA0DB";
+        public const string c_field_FolderGUID = "FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB";
+        public static ReturnField FindReturnField(ReturnField[] fieldsToReturn, string name)
+        {
+            ReturnField field;
+            for (int i = 0; i < fieldsToReturn.Length; i++)
+            {
+                field = fieldsToReturn[i];
+                if (field.Name.Equals(name, StringComparison.OrdinalIgnoreCase))
+                    return field;
+            }
+            return null;
+        }
+
+        public static SchemaField FindSchemaFieldByName(ref SchemaField[] fields, string name, bool canCreate)
+        {
+            for (int i = 0; i < fields.Length; i++)
+            {
+                SchemaField field = fields[i];
+                if (field.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase))
+                    return field;
+            }
+
+            if (name.Contains(c_facet_suffix) && canCreate)
+            {
+                SchemaField field = new SchemaField(name, false, FieldType.TextType, FieldStore.Store, FieldIndex.IndexNoAnalyze, FieldTermVector.NoVector);
+                Array.Resize<SchemaField>(ref fields, fields.Length + 1);
+                fields[fields.Length - 1] = field;
+                return field;
+            }
+            return null;
+        }
+
+        public static SchemaField GetSchemaFieldByName(ref SchemaField[] fields, string name, bool canCreate)
+        {
+            SchemaField field = FindSchemaFieldByName(ref fields, name, canCreate);
+
+            return field;
+        }
+
+        public static Boolean IsStringNullOrEmpty(String data)
+        { return String.IsNullOrEmpty(data) || data.Trim().Length == 0; }
+    }
+}

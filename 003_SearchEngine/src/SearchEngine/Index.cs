@@ -1,0 +1,1094 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.IO;
+using System.Configuration;
+
+using Lucene.Net.Util;
+using Lucene.Net.Search;
+using Lucene.Net.Search.Vectorhighlight;
+using Lucene.Net.Store;
+using Lucene.Net.Analysis;
+using Lucene.Net.Analysis.Standard;
+using Lucene.Net.Analysis.Tokenattributes;
+using Lucene.Net.Documents;
+using Lucene.Net.Index;
+using Lucene.Net.QueryParsers;
+using Lucene.Melnotro;
+
+namespace SearchEngine
+{
+    public class Index
+    {
+        private class CachedQuery
+        {
+            public BooleanQuery Query;
+            public int HitCount;
+
+            public List<Facet> cache_facets = null;
+            public ScoreDoc[] cache_nonsorted_hits = null;
+            public Dictionary<string, int> cache_folders = null;
+        }
+
+        private const Lucene.Net.Util.Version LUCENE_VERSION = Lucene.Net.Util.Version.LUCENE_30;
+        const int c_max_query_cache_size = 30;
+        const int c_max_facetsPerQuery = 180;
+        const int c_max_hitsPerFacet = 70;
+
+        private string name;
+        private string path;
+        private Schema schema;
+        private string indexPath;
+
+        private SchemaField keyField = null;
+        private object indexReaderSync = new object();
+        private Lucene.Net.Store.Directory directory;
+        private Analyzer analyzer;
+        private Lucene.Net.Index.IndexReader indexReader = null;
+        private IndexWriter writer;
+        // key - query string, value - cached query
+        private Dictionary<string, CachedQuery> q_cache = new Dictionary<string, CachedQuery>();
+        private static Lucene.Net.Documents.Field.Store[] LuceneToSchemaStore = 
+            new Lucene.Net.Documents.Field.Store[] { Lucene.Net.Documents.Field.Store.NO, Lucene.Net.Documents.Field.Store.YES };
+        private static bool[] LuceneIndexToBool = 
+            new bool[] { false, true };
+        private static Field.Index[] LuceneToSchemaIndex =
+            new Field.Index[] { Lucene.Net.Documents.Field.Index.NO, Lucene.Net.Documents.Field.Index.ANALYZED, Lucene.Net.Documents.Field.Index.NOT_ANALYZED, Lucene.Net.Documents.Field.Index.NOT_ANALYZED_NO_NORMS };        
+        private static Field.TermVector[] LuceneToSchemaVector =
+            new Field.TermVector[] { Lucene.Net.Documents.Field.TermVector.NO, Lucene.Net.Documents.Field.TermVector.WITH_POSITIONS_OFFSETS };
+        private static bool allowStartWildcards = false;
+
+        static Index()
+        {
+            bool.TryParse(ConfigurationManager.AppSettings["allowStartWildcards"], out allowStartWildcards);
+        }
+
+        public Index(string name, string path, Schema schema)
+        {
+            this.name = name;
+            this.path = path;
+            this.schema = schema;
+
+            ValidateSchema();
+        }
+
+        public static QueryParser CreateQueryParser(Lucene.Net.Util.Version matchVersion, string f, Analyzer a)
+        {
+            QueryParser p = new QueryParser(matchVersion, f, a);
+            p.AllowLeadingWildcard = allowStartWildcards;
+            return p;
+        }
+
+        /// <summary>
+        /// All work about adding doc to index is here
+        /// </summary>
+        /// <param name="document"></param>
+        /// <param name="commitInterval"></param>
+        private void AddDocumentInternal(Document document, int commitInterval = 1000)
+        {
+            Lucene.Net.Documents.Document luceneDocument = new Lucene.Net.Documents.Document();
+            string key = null;
+
+            foreach (DocumentField field in document.Fields)
+            {
+                SchemaField schemaField = schema.Fields.GetSchemaFieldByName(field.Name, true);
+
+                switch (schemaField.FieldType)
+                {
+                    case FieldType.IntegerType:
+                        {
+                            NumericField numericField =
+                            new NumericField(schemaField.Name, 4, LuceneToSchemaStore[(int)schemaField.Store], LuceneIndexToBool[(int)schemaField.Index]);
+                            luceneDocument.Add(numericField);
+
+                            numericField.SetIntValue(int.Parse(field.Value));
+
+                            break;
+                        }
+                    case FieldType.DoubleType:
+                        {
+                            NumericField numericField =
+                            new NumericField(schemaField.Name, 8, LuceneToSchemaStore[(int)schemaField.Store], LuceneIndexToBool[(int)schemaField.Index]);
+                            luceneDocument.Add(numericField);
+
+                            string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                            string tmp = field.Value.Replace(".", separator).Replace(",", separator);
+
+                            numericField.SetDoubleValue(double.Parse(tmp));
+
+                            break;
+                        }
+                    case FieldType.DateTimeType:
+                        {
+                            NumericField numericField =
+                            new NumericField(schemaField.Name, 8, LuceneToSchemaStore[(int)schemaField.Store], LuceneIndexToBool[(int)schemaField.Index]);
+                            luceneDocument.Add(numericField);
+
+                            string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                            string tmp = field.Value.Replace(".", separator).Replace(",", separator);
+
+                            numericField.SetDoubleValue(double.Parse(tmp));
+
+                            break;
+                        }
+                    case FieldType.TextType:
+                        {
+                            Field luceneField = new Field(schemaField.Name, field.Value, LuceneToSchemaStore[(int)schemaField.Store],
+                                LuceneToSchemaIndex[(int)schemaField.Index], LuceneToSchemaVector[(int)schemaField.Vector]);
+                            luceneDocument.Add(luceneField);
+
+                            break;
+                        }
+                    default:
+                        throw new ArgumentException(string.Format("Invalid field type '{0}'", schemaField.FieldType.ToString()));
+                }
+
+                if (schemaField.IsKey)
+                    key = field.Value;
+            }
+            Term keyTerm = new Term(keyField.Name, key);
+            lock (indexReaderSync)
+            {
+                writer.UpdateDocument(keyTerm, luceneDocument);
+            }
+            lock (q_cache)
+            {
+                q_cache.Clear();
+            }
+
+        }
+
+        private void AddDocumentOffsets(DocumentField docField, FieldQuery fieldQuery, IndexReader indexReader, int docId)
+        {
+            FieldTermStack termStack = new FieldTermStack(indexReader, docId, docField.Name, fieldQuery);
+            FieldPhraseList phraseList = new FieldPhraseList(termStack, fieldQuery);
+
+            List<DocumentFieldOffset> offsets = new List<DocumentFieldOffset>();
+
+            foreach (FieldPhraseList.WeightedPhraseInfo phraseInfo in phraseList.phraseList)
+            {
+                int startOffset = phraseInfo.StartOffset;
+                int endOffset = phraseInfo.EndOffset;
+
+                offsets.Add(new DocumentFieldOffset
+                {
+                    Offset = startOffset,
+                    Length = endOffset - startOffset
+                });
+            }
+
+            docField.Offsets = offsets.ToArray();
+        }
+
+        private bool CanReturnField(string fieldName, ReturnField[] fieldsToReturn, ReturnFieldPart value)
+        {
+            if (fieldsToReturn == null || fieldsToReturn.Length == 0)
+                return true;
+
+            ReturnField field = fieldsToReturn.FindReturnField(fieldName);
+            return field != null && (field.ReturnPart == value || field.ReturnPart == ReturnFieldPart.ValueAndOffsets);
+        }
+
+        private bool CanReturnFieldValue(string fieldName, ReturnField[] fieldsToReturn)
+        {
+            return CanReturnField(fieldName, fieldsToReturn, ReturnFieldPart.Value);
+        }
+
+        private bool CanReturnFieldOffset(string fieldName, ReturnField[] fieldsToReturn)
+        {
+            return CanReturnField(fieldName, fieldsToReturn, ReturnFieldPart.Offsets);
+        }
+
+        private Filter CreateFilter(DocumentField[] filterFields)
+        {
+            if (filterFields == null || filterFields.Length == 0)
+                return null;
+
+            if (filterFields.Length == 1)
+            {
+                DocumentField filterField = filterFields[0];
+
+                return CreateFilterForDocumentField(filterField);
+            }
+            else
+            {
+                BooleanFilter filters = new BooleanFilter();
+
+                for (int i = 0; i < filterFields.Length; i++)
+                {
+                    DocumentField filterField = filterFields[i];
+
+                    filters.Add(new FilterClause(CreateFilterForDocumentField(filterField), Occur.MUST));
+                }
+
+                return filters;
+            }
+        }
+
+        private Query CreateQuery(string queryText, string[] fieldsToSearchIn)
+        {
+            string fullQueryText = GenerateFullQueryText(queryText, fieldsToSearchIn);
+
+            QueryParser parser = CreateQueryParser(LUCENE_VERSION, null, analyzer);
+            parser.AllowLeadingWildcard = true;
+            Query query = parser.Parse(fullQueryText);
+
+            BooleanQuery booleanQuery = query as BooleanQuery;
+            if (booleanQuery == null)
+                return query;
+
+            foreach (BooleanClause clause in booleanQuery.GetClauses())
+            {
+                TermQuery termQuery = clause.Query as TermQuery;
+                if (termQuery == null)
+                    continue;
+
+                Term term = termQuery.Term;
+                string name = term.Field;
+
+                SchemaField schemaField = schema.Fields.GetSchemaFieldByName(name, false);
+                switch (schemaField.FieldType)
+                {
+                    case FieldType.IntegerType:
+                        int int_val;
+                        if (!int.TryParse(term.Text, out int_val))
+                            continue;
+
+                        clause.Query = NumericRangeQuery.NewIntRange(name, int_val, int_val, true, true);
+                        break;
+                    case FieldType.DoubleType:
+                        double double_val;
+                        if (!double.TryParse(term.Text, out double_val))
+                            continue;
+
+                        clause.Query = NumericRangeQuery.NewDoubleRange(name, double_val, double_val, true, true);
+                        break;
+                }
+            }
+
+            return query;
+        }
+
+        private Sort CreateSort(SortSearchField[] sorts)
+        {
+            if (sorts == null)
+                return null;
+
+            List<SortField> sortFields = new List<SortField>(sorts.Length);
+
+            foreach (SortSearchField sort in sorts)
+                sortFields.Add(CreateSortField(sort.Name, sort.Order));
+
+            return new Sort(sortFields.ToArray());
+        }
+
+        private Lucene.Net.Index.IndexReader CreateIndexReader()
+        {
+            return Lucene.Net.Index.IndexReader.Open(directory, true);
+        }
+
+        private Lucene.Net.Search.SortField CreateSortField(string name, SortOrder order)
+        {
+            if (name.Equals("<Score>", StringComparison.InvariantCultureIgnoreCase))
+                return new SortField(null, Lucene.Net.Search.SortField.SCORE, order == SortOrder.Asc);
+
+            return new SortField(name, GetSortFieldType(name), order == SortOrder.Desc);
+        }
+
+        private Lucene.Net.Index.IndexReader GetIndexReader()
+        {
+            Lucene.Net.Index.IndexReader indexReader = this.indexReader;
+
+            if (indexReader == null)
+            {
+                lock (indexReaderSync)
+                {
+                    if (this.indexReader == null)
+                        this.indexReader = CreateIndexReader();
+
+                    indexReader = this.indexReader;
+                }
+            }
+
+            return indexReader;
+        }
+
+        private int GetSortFieldType(string fieldName)
+        {
+            SchemaField schemaField = schema.Fields.GetSchemaFieldByName(fieldName, false);
+
+            if (schemaField != null)
+                return GetSortFieldType(schemaField.FieldType);
+            else
+                return GetSortFieldType(FieldType.Unknown);
+        }
+
+        private static int GetSortFieldType(FieldType fieldType)
+        {
+            switch (fieldType)
+            {
+                case FieldType.IntegerType:
+                    return Lucene.Net.Search.SortField.INT;
+                case FieldType.DateTimeType:
+                    return Lucene.Net.Search.SortField.LONG;
+                case FieldType.DoubleType:
+                    return Lucene.Net.Search.SortField.DOUBLE;
+                case FieldType.TextType:
+                    return Lucene.Net.Search.SortField.STRING;
+                case FieldType.Unknown:
+                    return Lucene.Net.Search.SortField.CUSTOM;
+                default:
+                    throw new ArgumentException(string.Format("Invalid field type '{0}'", fieldType.ToString()));
+            }
+        }
+
+        private static List<string> SplitTerms(string queryText)
+        {
+            List<string> terms = new List<string>();
+
+            int pos = 0;
+            string term;
+
+            while (GetNextTerm(queryText, ref pos, out term))
+                terms.Add(term);
+
+            return terms;
+        }
+
+        private static bool GetNextTerm(string queryText, ref int pos, out string term)
+        {
+            if (pos == queryText.Length)
+            {
+                term = null;
+                return false;
+            }
+
+            GetNextTermString(queryText, ref pos, out term);
+            return true;
+        }
+
+        private static void GetNextTermString(string queryText, ref int pos, out string term)
+        {
+            StringBuilder builder = new StringBuilder();
+
+            bool phraseMode = false;
+            int length = queryText.Length;
+
+            while (pos < length)
+            {
+                char c = queryText[pos];
+
+                if (c == '\"')
+                {
+                    if (phraseMode)
+                    {
+                        if (pos < length-1)
+                        {
+                            if (queryText[pos+1] == '\"')
+                            {
+                                builder.Append('\\');
+                                builder.Append('\"');
+                                pos += 1;
+                            }
+                            else
+                            {
+                                pos += 1;
+                                // end phrase mode
+                                break;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (builder.Length > 0)
+                            break;
+
+                        builder.Append('\"');
+                        phraseMode = true;
+                    }
+                }
+                else if (c == ' ')
+                {
+                    if (phraseMode)
+                        builder.Append(c);
+                    else
+                        break;
+                }
+                else
+                    builder.Append(c);
+
+                pos += 1;
+            }
+
+            if (phraseMode)
+            {
+                builder.Append('\"');
+
+                if (builder.Length == 2)
+                    term = string.Empty;
+            }
+
+            while (pos < length && queryText[pos] == ' ')
+                pos += 1;
+
+            term = builder.ToString();
+        }
+
+        private static string GenerateFullQueryText(string queryText, string[] fieldsToSearchIn)
+        {
+            StringBuilder builder = new StringBuilder();
+
+            if (fieldsToSearchIn == null)
+                throw new InvalidOperationException("Search fields are not set");
+
+            List<string> terms = SplitTerms(queryText);
+
+            for (int i = 0; i < terms.Count; i++)
+            {
+                string term = terms[i];
+
+                if (i > 0)
+                    builder.Append(" And ");
+
+                builder.Append("+(");
+
+                for (int j = 0; j < fieldsToSearchIn.Length; j++)
+                {
+                    string fieldName = fieldsToSearchIn[j];
+
+                    if (j > 0)
+                        builder.Append(" Or ");
+
+                    builder.AppendFormat("({0}:{1})", fieldName, term);
+                }
+
+                builder.Append(")");
+            }
+
+            string result = builder.ToString();
+
+            return result;
+        }
+
+        private Filter CreateFilterForDocumentField(DocumentField filterField)
+        {
+            SchemaField schemaField = schema.Fields.GetSchemaFieldByName(filterField.Name, false);
+
+            switch (schemaField.FieldType)
+            {
+                case FieldType.IntegerType:
+                    string[] int_values = filterField.Value.Split(',');
+                    List<int> int_data = new List<int>(int_values.Length);
+
+                    foreach (string value in int_values)
+                        int_data.Add(int.Parse(value));
+
+                    return new IntFieldCacheTermsFilter(filterField.Name, int_data.ToArray());
+                case FieldType.DoubleType:
+                    string[] double_values = filterField.Value.Split(',');
+                    List<double> double_data = new List<double>(double_values.Length);
+
+                    foreach (string value in double_values)
+                        double_data.Add(double.Parse(value));
+
+                    return new DoubleFieldCacheTermsFilter(filterField.Name, double_data.ToArray());
+                case FieldType.TextType:
+                    string[] values = filterField.Value.Split(',');
+                    return new StringFieldCacheTermsFilter(filterField.Name, values);
+                default:
+                    throw new ArgumentException(string.Format("Invalid field type for filtering '{0}'", schemaField.Name));
+            }
+        }
+
+        private ScoredDocument CreateDocumentFromLucene(IndexReader indexReader, FieldQuery fieldQuery, ScoreDoc hit, Lucene.Net.Documents.Document hitDoc, ReturnField[] fieldsToReturn)
+        {
+            ScoredDocument document = new ScoredDocument();
+            List<DocumentField> fields = new List<DocumentField>();
+
+            foreach (SchemaField schemaField in schema.Fields)
+            {
+                // for each lucene doc
+                //  Store index condition for document fields:
+                //      store: stored and return in results
+                //      analyzed of tokenized: not stored but return in results with offets calculated
+                //      other stored: skiped from results
+                bool storeField = schemaField.Store == FieldStore.Store && CanReturnFieldValue(schemaField.Name, fieldsToReturn); 
+                bool vectorField =  schemaField.Vector == FieldTermVector.Vector && CanReturnFieldOffset(schemaField.Name, fieldsToReturn);
+
+                if (storeField == false && vectorField == false)
+                    continue;
+
+                string fieldValue = null;
+
+                if (storeField)
+                {
+                    Lucene.Net.Documents.Field luceneField = hitDoc.GetField(schemaField.Name);
+                    if (luceneField != null)
+                        fieldValue = luceneField.StringValue;
+                }
+
+                DocumentField documentField = null;
+                if (fieldValue != null || vectorField)
+                     documentField = new DocumentField(schemaField.Name, fieldValue);
+
+
+                if (vectorField && hit != null && documentField != null)
+                    AddDocumentOffsets(documentField, fieldQuery, indexReader, hit.Doc);
+
+                fields.Add(documentField);
+            }
+
+            document.Fields = fields.ToArray();
+            if (hit != null)
+                document.Score = hit.Score;
+
+            return document;
+        }
+
+        private void InvalidateIndexReader()
+        {
+            lock (q_cache)
+            {
+                q_cache.Clear();
+            }
+
+            lock (indexReaderSync)
+            {
+                indexReader = null;
+            }
+        }
+
+        private void ValidateSchema()
+        {
+            foreach (SchemaField field in schema.Fields)
+            {
+                if (Extensions.IsStringNullOrEmpty(field.Name))
+                    throw new InvalidOperationException("Field must have name");
+
+                if (field.IsKey)
+                {
+                    if (keyField != null)
+                        throw new InvalidDataException(string.Format("Key field already defined in field '{0}. Duplicate field is '{1}'", keyField.Name, field.Name));
+
+                    if (field.Index == FieldIndex.NoIndex)
+                        throw new ArgumentException(string.Format("Key field must be indexed", field.Name));
+
+                    keyField = field;
+                }
+
+                if ((field.FieldType == FieldType.IntegerType || field.FieldType == FieldType.DoubleType || field.FieldType == FieldType.DateTimeType) && field.Vector != FieldTermVector.NoVector)
+                    throw new ArgumentException(string.Format("Numeric fields cannot be vectored. Error in field '{0}'", field.Name));
+            }
+
+            if (keyField == null)
+                throw new InvalidDataException("Key field is not defined in schema");
+        }
+
+        private string BuildSearchQueryStr(string queryText, DocumentField[] Filters)
+        {
+            // prepend all terms with '+'
+            string s = "+" + queryText.Replace(" ", " +");
+
+            if (Filters != null)
+            {
+                Dictionary<string, int> fn_counter = new Dictionary<string, int>();
+
+                foreach (DocumentField f in Filters)
+                {
+                    if (fn_counter.ContainsKey(f.Name))
+                    {
+                        fn_counter[f.Name] += 1;
+                        continue;
+                    }
+                    fn_counter.Add(f.Name, 1);
+                }
+
+                Dictionary<string, string> number_q = new Dictionary<string, string>();
+                foreach (DocumentField f in Filters)
+                {
+                    string tmp_str = f.Name + ":\"" + f.Value + "\"";
+                    if (fn_counter[f.Name] < 2)
+                    {
+                        s = s + " AND " + tmp_str;
+                        continue;
+                    }
+
+                    // more than one item per filter name, adding as OR compare
+                    if (!number_q.ContainsKey(f.Name)) number_q.Add(f.Name, tmp_str);
+                    else number_q[f.Name] += " OR " + tmp_str;
+                }
+
+                foreach (string v in number_q.Values)
+                    s = s + " AND (" + v + ")";
+            }
+
+            return s;
+        }
+
+        private CachedQuery BuildSearchQueryEx(string queryText, DocumentField[] Filters)
+        {
+            string queryString = queryText;
+
+            if (Filters != null)
+                foreach (DocumentField f in Filters)
+                    // note added suffix symbols to avoid wrong from-the-middle matching not applicable to
+                    // Int eter like group and date fields
+                    queryString += f.Name + "{" + f.Value + "}";
+
+            CachedQuery cachedQuery = null;
+            lock (q_cache)
+            {
+                if (q_cache.ContainsKey(queryString))
+                {
+                    cachedQuery = q_cache[queryString];
+                    cachedQuery.HitCount++;
+                }
+            }
+
+            if (cachedQuery == null)
+            {
+                BooleanQuery booleanQuery = new BooleanQuery();
+
+                queryText = "+" + queryText.Replace(" ", " +");
+                QueryParser qp = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", analyzer);
+                booleanQuery.Add(qp.Parse(queryText), Occur.MUST);
+
+                if (Filters != null)
+                {
+                    // Prepare dictionary with field names and number of their values in query
+                    Analyzer ka = new KeywordAnalyzer();
+                    Dictionary<string, int> fn_counter = new Dictionary<string, int>();
+
+                    foreach (DocumentField f in Filters)
+                    {
+                        if (fn_counter.ContainsKey(f.Name))
+                        {
+                            fn_counter[f.Name] += 1;
+                            continue;
+                        }
+                        fn_counter.Add(f.Name, 1);
+                    }
+
+                    Dictionary<string, BooleanQuery> number_q = new Dictionary<string, BooleanQuery>();
+                    foreach (DocumentField f in Filters)
+                    {
+                        Query subq = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", ka).Parse(
+                                                f.Name + ":\"" + f.Value + "\"");
+                        if (fn_counter[f.Name] < 2)
+                        {
+                            booleanQuery.Add(subq, Occur.MUST);
+                            continue;
+                        }
+
+                        // more than one item per filter name, adding OR compare to special buckle
+                        if (!number_q.ContainsKey(f.Name)) number_q.Add(f.Name, new BooleanQuery());
+                        number_q[f.Name].Add(subq, Occur.SHOULD);
+                    }
+
+                    foreach (BooleanQuery v in number_q.Values)
+                        booleanQuery.Add(v, Occur.MUST);
+                }
+                CachedQuery new_q = new CachedQuery { Query = booleanQuery, HitCount = 1 };
+                cachedQuery = new_q;
+
+                lock (q_cache)
+                {
+                    if (!q_cache.ContainsKey(queryString))
+                    {
+                        // if query cache has reched its max size of elements, find the one with smallest
+                        // 'hit' value and remove it from array
+                        if (q_cache.Count >= c_max_query_cache_size)
+                        {
+                            int low = int.MaxValue;
+                            string key_to_remove = "";
+                            foreach (KeyValuePair<string, Index.CachedQuery> kv in q_cache)
+                            {
+                                if (kv.Value.HitCount < low)
+                                {
+                                    low = kv.Value.HitCount;
+                                    key_to_remove = kv.Key;
+                                }
+                            }
+                            if (key_to_remove != "")
+                                q_cache.Remove(key_to_remove);
+                        }
+                        q_cache.Add(queryString, cachedQuery);
+                    }
+                }
+            }
+
+            return cachedQuery;
+        }
+
+        public Schema Schema
+        {
+            get
+            {
+                return schema;
+            }
+        }
+
+        /// <summary>
+        /// Add document to the index
+        /// </summary>
+        public void AddDocument(Document document)
+        {
+
+            AddDocumentInternal(document);
+            lock (indexReaderSync)
+            {
+                writer.Commit();
+            }
+
+            InvalidateIndexReader();
+        }
+
+        /// <summary>
+        /// Add collection of documents to the index
+        /// </summary>
+        public void AddDocuments(Document[] documents)
+        {
+            foreach (Document document in documents)
+                AddDocumentInternal(document, 10000);
+
+            lock (indexReaderSync)
+            {
+                writer.Commit();
+            }
+
+            InvalidateIndexReader();
+        }
+
+        /// <summary>
+        /// Check if the specific field is present in the index
+        /// </summary>
+        public bool CheckFieldValueExists(DocumentField filter)
+        {
+            IndexSearcher searcher = new IndexSearcher(GetIndexReader());
+            QueryParser qp = CreateQueryParser(LUCENE_VERSION, null, analyzer);
+            Query query = qp.Parse(string.Format("{0}:{1}", filter.Name, filter.Value));
+            TopDocs topDocs = searcher.Search(query, 1);
+
+            return topDocs.TotalHits > 0;
+        }
+
+        /// <summary>
+        /// Close index i.e. close writer and released all resources
+        /// </summary>
+        public void Close()
+        {
+            lock (indexReaderSync)
+            {
+                if (indexReader != null)
+                    indexReader.Dispose();
+
+                indexReader = null;
+            }
+            lock (q_cache)
+            {
+                q_cache.Clear();
+            }
+
+            writer.Dispose();
+            analyzer.Close();
+            directory.Dispose();
+        }
+
+        /// <summary>
+        /// 	Delete index completely
+        /// </summary>
+        public void DeleteIndex()
+        {
+            System.IO.Directory.Delete(path, true);
+            lock (q_cache)
+            {
+                q_cache.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Get current document count in the index
+        /// </summary>
+        /// <returns></returns>
+        public int DocumentCount()
+        {
+            return GetIndexReader().NumDocs();
+        }
+
+        /// <summary>
+        /// Fetch the last field value from index for specified field name, ordering based on field type
+        /// </summary>
+        public string GetLastValue(string fieldName, FieldType fieldType)
+        {
+            IndexSearcher searcher = new IndexSearcher(GetIndexReader());
+            QueryParser qp = CreateQueryParser(LUCENE_VERSION, null, analyzer);
+            Query query = qp.Parse(string.Format("{0}:*", fieldName));
+
+            TopDocs docs = searcher.Search(query, null, 1, new Sort(new SortField(fieldName, GetSortFieldType(fieldType), true)));
+            if (docs.TotalHits == 0)
+                return null;
+
+            int index = docs.ScoreDocs[0].Doc;
+            Lucene.Net.Documents.Document doc = searcher.Doc(index);
+
+            return doc.Get(fieldName);
+        }
+
+        /// <summary>
+        /// Create index
+        /// </summary>
+        public void Initialize(bool create)
+        {
+            indexPath = Path.Combine(path, "Index");
+            System.IO.Directory.CreateDirectory(indexPath);
+
+            directory = FSDirectory.Open(new DirectoryInfo(indexPath));
+            analyzer = new StandardAnalyzer(LUCENE_VERSION);
+
+            writer = new IndexWriter(directory, analyzer, create, IndexWriter.MaxFieldLength.UNLIMITED);
+        }
+
+        /// <summary>
+        /// Execute query
+        /// </summary>
+        public void Query(QueryRequestClass request, out QueryResponseClass response)
+        {
+            Query query = CreateQuery(request.Query, request.FieldsToSearchIn);
+            IndexSearcher searcher = new IndexSearcher(GetIndexReader());
+            Filter filter = CreateFilter(request.Filters);
+            Sort sorting = CreateSort(request.SortFields);
+
+            ScoreDoc[] hits;
+            int maxCount = request.MaxCount == 0 ? request.Offset + request.PageSize : request.MaxCount;
+
+
+            if (sorting == null)
+                hits = searcher.Search(query, filter, maxCount).ScoreDocs;
+            else
+            {
+                searcher.SetDefaultFieldSortScoring(true, false);
+                hits = searcher.Search(query, filter, maxCount, sorting).ScoreDocs;
+            }
+
+            response = new QueryResponseClass();
+            response.Total = hits.Length;
+
+            FieldQuery fieldQuery = new FieldQuery(query, true, true);
+
+            List<ScoredDocument> documents = new List<ScoredDocument>();
+            int offset = request.Offset + request.PageSize;
+
+            for (int i = request.Offset; (i < hits.Length) && (i < offset); i++)
+            {
+                ScoreDoc hit = hits[i];
+                Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
+
+                ScoredDocument document = CreateDocumentFromLucene(searcher.IndexReader, fieldQuery, hit, hitDoc, request.FieldsToReturn);
+                documents.Add(document);
+            }
+
+            response.Documents = documents.ToArray();
+        }
+
+        /// <summary>
+        /// Execute query (Extended)
+        /// </summary>
+        public void QueryEx(QueryRequestClass request, out QueryResponseClass response)
+        {
+            try
+            {
+                IndexSearcher searcher = new IndexSearcher(GetIndexReader());
+                Sort sorting = CreateSort(request.SortFields);
+                CachedQuery qu = BuildSearchQueryEx(request.Query, request.Filters);
+
+                ScoreDoc[] hits;
+                int maxCount = request.MaxCount == 0 ? int.MaxValue : request.MaxCount;
+
+                if (sorting == null)
+                {
+                    hits = qu.cache_nonsorted_hits;
+                    if (hits == null)
+                    {
+                        hits = searcher.Search(qu.Query, maxCount).ScoreDocs;
+                        qu.cache_nonsorted_hits = hits;
+                    }
+                }
+                else
+                {
+                    searcher.SetDefaultFieldSortScoring(true, false);
+                    hits = searcher.Search(qu.Query, null, maxCount, sorting).ScoreDocs;
+                }
+                response = new QueryResponseClass();
+                response.Total = hits.Length;
+                response.CatOnly = request.CatOnly;
+                response.NoFacetRecalc = request.NoFacetRecalc;
+
+                FieldQuery fieldQuery = new FieldQuery(qu.Query, true, true);
+                List<ScoredDocument> documents = new List<ScoredDocument>();
+
+                if (request.CatOnly)
+                {
+                    Dictionary<string, int> folders = qu.cache_folders;
+                    if (folders == null)
+                    {
+                        folders = new Dictionary<string, int>();
+                        foreach (ScoreDoc hit in hits)
+                        {
+                            Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
+                            Lucene.Net.Documents.Field fld = hitDoc.GetField("FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB");
+                            if (fld == null) continue;
+
+                            if (folders.ContainsKey(fld.StringValue))
+                                folders[fld.StringValue]++;
+                            else folders.Add(fld.StringValue, 1);
+                        }
+                        qu.cache_folders = folders;
+                    }
+
+                    foreach (var item in folders)
+                    {
+                        ScoredDocument sdc = new ScoredDocument();
+                        sdc.Fields = new DocumentField[2];
+                        sdc.Fields[0] = new DocumentField();
+                        sdc.Fields[0].Name = "FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB";
+                        sdc.Fields[0].Value = item.Key;
+                        sdc.Fields[1] = new DocumentField();
+                        sdc.Fields[1].Name = "Count";
+                        sdc.Fields[1].Value = item.Value.ToString();
+                        documents.Add(sdc);
+                    }
+                }
+                else
+                {
+                    int offset = request.Offset + request.PageSize;
+                    if (hits.Length < offset) offset = hits.Length;
+
+                    for (int i = request.Offset; i < offset; i++)
+                    {
+                        ScoreDoc hit = hits[i];
+                        Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
+
+                        ScoredDocument document = CreateDocumentFromLucene(searcher.IndexReader, fieldQuery, hit, hitDoc, request.FieldsToReturn);
+                        documents.Add(document);
+                    }
+                }
+                response.Documents = documents.ToArray();
+
+                // Send it only if GroupAware is requested
+                if (request.GroupAware && response.Documents.Length > 0 && !request.CatOnly && !request.NoFacetRecalc)
+                {
+                    List<Facet> cached_fct = qu.cache_facets;
+                    if (cached_fct == null)
+                    {
+                        Dictionary<string, Dictionary<string, int>> facetDic = new Dictionary<string, Dictionary<string, int>>();
+
+                        foreach (ScoreDoc hit in hits)
+                        {
+                            Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
+
+                            foreach (Lucene.Net.Documents.IFieldable FCD in hitDoc.GetFields())
+                                if (FCD.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53") && !(request.IgnoredFacet(FCD.Name)))
+                                {
+                                    Dictionary<string, int> actualCounters;
+                                    if (facetDic.ContainsKey(FCD.Name)) actualCounters = facetDic[FCD.Name];
+                                    else
+                                    {
+                                        if (facetDic.Count >= c_max_facetsPerQuery) break;
+                                        actualCounters = new Dictionary<string, int>();
+                                        facetDic.Add(FCD.Name, actualCounters);
+                                    }
+
+                                    if (actualCounters.ContainsKey(FCD.StringValue))
+                                        actualCounters[FCD.StringValue]++;
+                                    else
+                                    {
+                                        if (actualCounters.Count < c_max_hitsPerFacet)
+                                            actualCounters.Add(FCD.StringValue, 1);
+                                    }
+                                }
+                            if (facetDic.Count >= c_max_facetsPerQuery) break;
+                        }
+
+                        cached_fct = new List<Facet>();
+                        foreach (var item in facetDic)
+                        {
+                            Facet f = new Facet();
+                            f.FacetName = item.Key;
+                            f.TotalHitCount = 0;
+                            List<FacetCounter> fc = new List<FacetCounter>();
+
+                            foreach (var pair in item.Value)
+                            {
+                                fc.Add(new FacetCounter() { Value = pair.Key, Count = pair.Value });
+                                f.TotalHitCount += pair.Value;
+                            }
+                            f.Counters = fc.ToArray();
+
+                            cached_fct.Add(f);
+                        }
+
+                        qu.cache_facets = cached_fct;
+                    }
+                    response.FacetedCounters = cached_fct.ToArray();
+                }
+            }
+            catch (Exception ex)
+            {
+                response = new QueryResponseClass();
+                response.Documents = new ScoredDocument[1];
+                response.Documents[0] = new ScoredDocument();
+                response.Documents[0].Fields = new DocumentField[1];
+                response.Documents[0].Fields[0] = new DocumentField();
+                response.Documents[0].Fields[0].Name = "Exception";
+                response.Documents[0].Fields[0].Value = ex.Message;
+                response.Total = 1;
+            }
+        }
+
+        /// <summary>
+        /// Execute query extracting all parameters (Extended)
+        /// </summary>
+        public void FetchAllParameters(QueryRequestClass request, out QueryResponseClass response)
+        {
+            List<Facet> fct = new List<Facet>();
+
+            foreach (SchemaField field in schema.Fields)
+                if (field.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53")) fct.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
+
+            response = new QueryResponseClass();
+            response.FacetedCounters = fct.ToArray();
+        }
+
+        /// <summary>
+        /// Clear the query cache and report memory usage before and after collection
+        /// </summary>
+        public string FlushCache()
+        {
+            long totalMemBefore = GC.GetTotalMemory(false);
+            lock (q_cache)
+            {
+                q_cache.Clear();
+            }
+            GC.Collect();
+            long totalMemAfter = GC.GetTotalMemory(true);
+
+            return ("Before: " + totalMemBefore.ToString() + " / After: " + totalMemAfter.ToString());
+        }
+
+        /// <summary>
+        /// Remove document from the index
+        /// </summary>
+        public void RemoveDocument(string keyFieldValue)
+        {
+            lock (indexReaderSync)
+            {
+                QueryParser qp = CreateQueryParser(LUCENE_VERSION, keyField.Name, analyzer);
+                writer.DeleteDocuments(qp.Parse(QueryParser.Escape(keyFieldValue)));
+
+                writer.Commit();
+            }
+
+            InvalidateIndexReader();
+        }
+    }
+}
