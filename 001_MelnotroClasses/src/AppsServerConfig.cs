@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using IniParser;
+using IniParser.Model;
 using System.IO;
 
 namespace Melnotro.Classes

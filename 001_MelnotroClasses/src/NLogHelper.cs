@@ -36,6 +36,11 @@ namespace Melnotro.Classes
             LogManager.ReconfigExistingLoggers();
         }
 
+        public static void Info(string message)
+        {
+            LogManager.GetCurrentClassLogger().Info(message);
+        }
+
         public static string GetExceptionDetails(Exception exception)
         {
             string message = "";

@@ -1,9 +1,3 @@
-using Melnotro.Sdk.Core.Api;
-using Melnotro.Sdk.Core.Api.Documents;
-using Melnotro.Sdk.Core.Api.Internal;
-using Melnotro.Sdk.Core.Api.PCB;
-using Melnotro.Sdk.Core.Api.SchDocument;
-using Melnotro.Sdk.Core.Api.SchDocument.Types;
 using System;
 using System.Runtime.InteropServices;
 
