@@ -1,0 +1,1 @@
+<%@ Application Inherits="HeaderFooter.MvcApplication" Language="C#" %>
