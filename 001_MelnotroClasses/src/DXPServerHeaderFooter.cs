@@ -57,10 +57,10 @@ namespace Melnotro.Classes
             foreach (var navItem in AppsServerConfigWrapper.Instance.Navigation)
             {
                 TagBuilder li = new TagBuilder("li");
-                // An entry is marked active when its URL, with trailing slashes removed, equals
-                // the application's virtual root; for example "/Vault/" matches ApplicationPath
-                // "/Vault", while an absolute URL with a scheme does not.
-                if (navItem.Value.TrimEnd('/') == HttpContext.Current.Request.ApplicationPath)
+                // An entry is marked active when its URL equals the application's virtual root,
+                // both with trailing slashes removed; for example "/Vault/" matches ApplicationPath
+                // "/Vault" and "/" the root "/", while an absolute URL with a scheme does not.
+                if (navItem.Value.TrimEnd('/') == HttpContext.Current.Request.ApplicationPath.TrimEnd('/'))
                 {
                     li.AddCssClass("active");
                 }

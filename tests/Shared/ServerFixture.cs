@@ -20,9 +20,14 @@ namespace Melnotro.Tests
         public int Port { get; private set; }
         private Process process;
 
-        public ServerFixture()
+        public ServerFixture() : this("out")
         {
-            Copy(Path.Combine(SourceRoot(), "out"), Root);
+        }
+
+        // folder: what to run, relative to the source root (e.g. "out/example")
+        protected ServerFixture(string folder)
+        {
+            Copy(Path.Combine(SourceRoot(), folder), Root);
             Port = FreePort();
             string config = Path.Combine(Root, "LocalWebServer.exe.config");
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "key=\"port\" value=\"\\d+\"", "key=\"port\" value=\"" + Port + "\""));
