@@ -45,6 +45,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -59,6 +60,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (message != null) throw new ApplicationException(message);
         }
 
         public ISchScheetProperties LoadSchDocument(string filename)
@@ -73,6 +75,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -87,6 +90,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (message != null) throw new ApplicationException(message);
         }
 
         public IPcbLibraryPublic LoadPcbLibrary(string filename)
@@ -101,6 +105,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -115,6 +120,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (message != null) throw new ApplicationException(message);
         }
 
         public IPcbDocumentPublic LoadPcbDocument(string filename)
@@ -129,6 +135,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -143,6 +150,7 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
+            if (message != null) throw new ApplicationException(message);
         }
     }
 }

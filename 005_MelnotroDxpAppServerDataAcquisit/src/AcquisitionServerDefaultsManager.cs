@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Collections.Generic;
 using Melnotro.Sdk.DxpAppServer;
-using Melnotro.NetConfiguration.Classes;
+using Melnotro.Classes;
 
 namespace Melnotro.DxpAppServer.DataAcquisition
 {

@@ -407,10 +407,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 		private void ExpandFolderNode(AcquisitionNodeFolder folderNode) {
 			var folders = GetFolderNodes(folderNode);
 			foreach (var folder in folders) {
+				folderNode.Add(folder);
 				ExpandFolderNode(folder);
 			}
 			var items = GetItemNodes(folderNode);
 			foreach (var itemNode in items) {
+				folderNode.Add(itemNode);
 				ExpandItemNode(itemNode);
 			}
 		}

@@ -149,7 +149,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         }
 
         /// <summary>
-        /// Runs enabled data filters per content type over non-pending revisions. System filters
+        /// Runs enabled data filters per content type over non-acquired revisions. System filters
         /// run even when their settings mark them disabled.
         /// </summary>
         private void ProcessDataFilters()
@@ -212,7 +212,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         {
             foreach (AcquisitionNodeAbstract obj in acquisitionTree.Recursive())
             {
-                if (obj.State == AcquisitionNodeState.Pending
+                if (obj.State == AcquisitionNodeState.Acquired
                     || obj.Kind != AcquisitionNodeKind.Revision)
                     continue;
 
@@ -231,7 +231,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         }
 
         /// <summary>
-        /// Metadata filters see every non-pending node's target object, filter by filter in
+        /// Metadata filters see every non-acquired node's target object, filter by filter in
         /// FilterManager order. System status is not checked here, unlike data filters.
         /// </summary>
         private void ProcessMetadataFilters()
@@ -239,7 +239,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
             List<VaultObject> items = new List<VaultObject>();
             foreach (AcquisitionNodeAbstract node in acquisitionTree.Recursive())
             {
-                if (node.State == AcquisitionNodeState.Pending)
+                if (node.State == AcquisitionNodeState.Acquired)
                     continue;
 
                 items.Add(node.TargetVaultObject);

@@ -10,7 +10,7 @@ using System.IO;
 using NLog;
 
 using NLog.Config;
-using Melnotro.NetConfiguration.Classes;
+using Melnotro.Classes;
 
 namespace Melnotro.DxpAppServer.DataAcquisition
 {

@@ -1,4 +1,4 @@
-using Melnotro.NetConfiguration.Classes;
+using Melnotro.Classes;
 using System;
 using System.Web;
 using System.Web.SessionState;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace SearchEngine
 {
@@ -8,7 +9,7 @@ namespace SearchEngine
         public const string c_dataField_suffix = "C623975962814A5FAAD7FA1CD85DA0DB";
         public const string c_field_Text = "TextC623975962814A5FAAD7FA1CD85DA0DB";
         public const string c_field_FolderGUID = "FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB";
-        public static ReturnField FindReturnField(ReturnField[] fieldsToReturn, string name)
+        public static ReturnField FindReturnField(this ReturnField[] fieldsToReturn, string name)
         {
             ReturnField field;
             for (int i = 0; i < fieldsToReturn.Length; i++)
@@ -20,9 +21,9 @@ namespace SearchEngine
             return null;
         }
 
-        public static SchemaField FindSchemaFieldByName(ref SchemaField[] fields, string name, bool canCreate)
+        public static SchemaField FindSchemaFieldByName(this List<SchemaField> fields, string name, bool canCreate)
         {
-            for (int i = 0; i < fields.Length; i++)
+            for (int i = 0; i < fields.Count; i++)
             {
                 SchemaField field = fields[i];
                 if (field.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase))
@@ -32,16 +33,15 @@ namespace SearchEngine
             if (name.Contains(c_facet_suffix) && canCreate)
             {
                 SchemaField field = new SchemaField(name, false, FieldType.TextType, FieldStore.Store, FieldIndex.IndexNoAnalyze, FieldTermVector.NoVector);
-                Array.Resize<SchemaField>(ref fields, fields.Length + 1);
-                fields[fields.Length - 1] = field;
+                fields.Add(field);
                 return field;
             }
             return null;
         }
 
-        public static SchemaField GetSchemaFieldByName(ref SchemaField[] fields, string name, bool canCreate)
+        public static SchemaField GetSchemaFieldByName(this List<SchemaField> fields, string name, bool canCreate)
         {
-            SchemaField field = FindSchemaFieldByName(ref fields, name, canCreate);
+            SchemaField field = FindSchemaFieldByName(fields, name, canCreate);
 
             return field;
         }

@@ -6,14 +6,15 @@ using System.Configuration;
 
 using Lucene.Net.Util;
 using Lucene.Net.Search;
-using Lucene.Net.Search.Vectorhighlight;
+using Lucene.Net.Search.VectorHighlight;
 using Lucene.Net.Store;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.Analysis.Tokenattributes;
+using Lucene.Net.Analysis.Core;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Queries;
 using Lucene.Melnotro;
 
 namespace SearchEngine
@@ -30,7 +31,7 @@ namespace SearchEngine
             public Dictionary<string, int> cache_folders = null;
         }
 
-        private const Lucene.Net.Util.Version LUCENE_VERSION = Lucene.Net.Util.Version.LUCENE_30;
+        private const LuceneVersion LUCENE_VERSION = LuceneVersion.LUCENE_30;
         const int c_max_query_cache_size = 30;
         const int c_max_facetsPerQuery = 180;
         const int c_max_hitsPerFacet = 70;
@@ -58,6 +59,12 @@ namespace SearchEngine
             new Field.TermVector[] { Lucene.Net.Documents.Field.TermVector.NO, Lucene.Net.Documents.Field.TermVector.WITH_POSITIONS_OFFSETS };
         private static bool allowStartWildcards = false;
 
+        private static Lucene.Net.Documents.FieldType NumericFieldType(NumericType type, int precisionStep, SchemaField field)
+        {
+            return new Lucene.Net.Documents.FieldType { IsStored = field.Store == FieldStore.Store, IsIndexed = field.Index != FieldIndex.NoIndex, IsTokenized = true,
+                OmitNorms = true, IndexOptions = IndexOptions.DOCS_ONLY, NumericType = type, NumericPrecisionStep = precisionStep };
+        }
+
         static Index()
         {
             bool.TryParse(ConfigurationManager.AppSettings["allowStartWildcards"], out allowStartWildcards);
@@ -72,7 +79,7 @@ namespace SearchEngine
             ValidateSchema();
         }
 
-        public static QueryParser CreateQueryParser(Lucene.Net.Util.Version matchVersion, string f, Analyzer a)
+        public static QueryParser CreateQueryParser(LuceneVersion matchVersion, string f, Analyzer a)
         {
             QueryParser p = new QueryParser(matchVersion, f, a);
             p.AllowLeadingWildcard = allowStartWildcards;
@@ -97,18 +104,18 @@ namespace SearchEngine
                 {
                     case FieldType.IntegerType:
                         {
-                            NumericField numericField =
-                            new NumericField(schemaField.Name, 4, LuceneToSchemaStore[(int)schemaField.Store], LuceneIndexToBool[(int)schemaField.Index]);
+                            Int32Field numericField =
+                            new Int32Field(schemaField.Name, 0, NumericFieldType(NumericType.INT32, 4, schemaField));
                             luceneDocument.Add(numericField);
 
-                            numericField.SetIntValue(int.Parse(field.Value));
+                            numericField.SetInt32Value(int.Parse(field.Value));
 
                             break;
                         }
                     case FieldType.DoubleType:
                         {
-                            NumericField numericField =
-                            new NumericField(schemaField.Name, 8, LuceneToSchemaStore[(int)schemaField.Store], LuceneIndexToBool[(int)schemaField.Index]);
+                            DoubleField numericField =
+                            new DoubleField(schemaField.Name, 0, NumericFieldType(NumericType.DOUBLE, 8, schemaField));
                             luceneDocument.Add(numericField);
 
                             string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
@@ -120,8 +127,8 @@ namespace SearchEngine
                         }
                     case FieldType.DateTimeType:
                         {
-                            NumericField numericField =
-                            new NumericField(schemaField.Name, 8, LuceneToSchemaStore[(int)schemaField.Store], LuceneIndexToBool[(int)schemaField.Index]);
+                            DoubleField numericField =
+                            new DoubleField(schemaField.Name, 0, NumericFieldType(NumericType.DOUBLE, 8, schemaField));
                             luceneDocument.Add(numericField);
 
                             string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
@@ -165,7 +172,7 @@ namespace SearchEngine
 
             List<DocumentFieldOffset> offsets = new List<DocumentFieldOffset>();
 
-            foreach (FieldPhraseList.WeightedPhraseInfo phraseInfo in phraseList.phraseList)
+            foreach (FieldPhraseList.WeightedPhraseInfo phraseInfo in phraseList.PhraseList)
             {
                 int startOffset = phraseInfo.StartOffset;
                 int endOffset = phraseInfo.EndOffset;
@@ -247,6 +254,8 @@ namespace SearchEngine
                 string name = term.Field;
 
                 SchemaField schemaField = schema.Fields.GetSchemaFieldByName(name, false);
+                if (schemaField == null)
+                    continue;
                 switch (schemaField.FieldType)
                 {
                     case FieldType.IntegerType:
@@ -254,7 +263,7 @@ namespace SearchEngine
                         if (!int.TryParse(term.Text, out int_val))
                             continue;
 
-                        clause.Query = NumericRangeQuery.NewIntRange(name, int_val, int_val, true, true);
+                        clause.Query = NumericRangeQuery.NewInt32Range(name, int_val, int_val, true, true);
                         break;
                     case FieldType.DoubleType:
                         double double_val;
@@ -284,13 +293,13 @@ namespace SearchEngine
 
         private Lucene.Net.Index.IndexReader CreateIndexReader()
         {
-            return Lucene.Net.Index.IndexReader.Open(directory, true);
+            return DirectoryReader.Open(directory);
         }
 
         private Lucene.Net.Search.SortField CreateSortField(string name, SortOrder order)
         {
             if (name.Equals("<Score>", StringComparison.InvariantCultureIgnoreCase))
-                return new SortField(null, Lucene.Net.Search.SortField.SCORE, order == SortOrder.Asc);
+                return new SortField(null, SortFieldType.SCORE, order == SortOrder.Asc);
 
             return new SortField(name, GetSortFieldType(name), order == SortOrder.Desc);
         }
@@ -313,7 +322,7 @@ namespace SearchEngine
             return indexReader;
         }
 
-        private int GetSortFieldType(string fieldName)
+        private SortFieldType GetSortFieldType(string fieldName)
         {
             SchemaField schemaField = schema.Fields.GetSchemaFieldByName(fieldName, false);
 
@@ -323,20 +332,20 @@ namespace SearchEngine
                 return GetSortFieldType(FieldType.Unknown);
         }
 
-        private static int GetSortFieldType(FieldType fieldType)
+        private static SortFieldType GetSortFieldType(FieldType fieldType)
         {
             switch (fieldType)
             {
                 case FieldType.IntegerType:
-                    return Lucene.Net.Search.SortField.INT;
+                    return SortFieldType.INT32;
                 case FieldType.DateTimeType:
-                    return Lucene.Net.Search.SortField.LONG;
+                    return SortFieldType.INT64;
                 case FieldType.DoubleType:
-                    return Lucene.Net.Search.SortField.DOUBLE;
+                    return SortFieldType.DOUBLE;
                 case FieldType.TextType:
-                    return Lucene.Net.Search.SortField.STRING;
+                    return SortFieldType.STRING;
                 case FieldType.Unknown:
-                    return Lucene.Net.Search.SortField.CUSTOM;
+                    return SortFieldType.CUSTOM;
                 default:
                     throw new ArgumentException(string.Format("Invalid field type '{0}'", fieldType.ToString()));
             }
@@ -522,9 +531,9 @@ namespace SearchEngine
 
                 if (storeField)
                 {
-                    Lucene.Net.Documents.Field luceneField = hitDoc.GetField(schemaField.Name);
+                    Lucene.Net.Documents.Field luceneField = hitDoc.GetField(schemaField.Name) as Lucene.Net.Documents.Field;
                     if (luceneField != null)
-                        fieldValue = luceneField.StringValue;
+                        fieldValue = luceneField.GetStringValue("G", System.Globalization.CultureInfo.CurrentCulture);
                 }
 
                 DocumentField documentField = null;
@@ -790,7 +799,7 @@ namespace SearchEngine
             }
 
             writer.Dispose();
-            analyzer.Close();
+            analyzer.Dispose();
             directory.Dispose();
         }
 
@@ -812,7 +821,7 @@ namespace SearchEngine
         /// <returns></returns>
         public int DocumentCount()
         {
-            return GetIndexReader().NumDocs();
+            return GetIndexReader().NumDocs;
         }
 
         /// <summary>
@@ -845,7 +854,9 @@ namespace SearchEngine
             directory = FSDirectory.Open(new DirectoryInfo(indexPath));
             analyzer = new StandardAnalyzer(LUCENE_VERSION);
 
-            writer = new IndexWriter(directory, analyzer, create, IndexWriter.MaxFieldLength.UNLIMITED);
+            writer = new IndexWriter(directory, new IndexWriterConfig(LUCENE_VERSION, analyzer) { OpenMode = create ? OpenMode.CREATE : OpenMode.APPEND });
+            if (create)
+                writer.Commit();
         }
 
         /// <summary>
@@ -866,14 +877,13 @@ namespace SearchEngine
                 hits = searcher.Search(query, filter, maxCount).ScoreDocs;
             else
             {
-                searcher.SetDefaultFieldSortScoring(true, false);
-                hits = searcher.Search(query, filter, maxCount, sorting).ScoreDocs;
+                hits = searcher.Search(query, filter, maxCount, sorting, true, false).ScoreDocs;
             }
 
             response = new QueryResponseClass();
             response.Total = hits.Length;
 
-            FieldQuery fieldQuery = new FieldQuery(query, true, true);
+            FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(query);
 
             List<ScoredDocument> documents = new List<ScoredDocument>();
             int offset = request.Offset + request.PageSize;
@@ -915,15 +925,14 @@ namespace SearchEngine
                 }
                 else
                 {
-                    searcher.SetDefaultFieldSortScoring(true, false);
-                    hits = searcher.Search(qu.Query, null, maxCount, sorting).ScoreDocs;
+                    hits = searcher.Search(qu.Query, null, maxCount, sorting, true, false).ScoreDocs;
                 }
                 response = new QueryResponseClass();
                 response.Total = hits.Length;
                 response.CatOnly = request.CatOnly;
                 response.NoFacetRecalc = request.NoFacetRecalc;
 
-                FieldQuery fieldQuery = new FieldQuery(qu.Query, true, true);
+                FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(qu.Query);
                 List<ScoredDocument> documents = new List<ScoredDocument>();
 
                 if (request.CatOnly)
@@ -935,12 +944,12 @@ namespace SearchEngine
                         foreach (ScoreDoc hit in hits)
                         {
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
-                            Lucene.Net.Documents.Field fld = hitDoc.GetField("FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB");
+                            IIndexableField fld = hitDoc.GetField("FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB");
                             if (fld == null) continue;
 
-                            if (folders.ContainsKey(fld.StringValue))
-                                folders[fld.StringValue]++;
-                            else folders.Add(fld.StringValue, 1);
+                            if (folders.ContainsKey(fld.GetStringValue()))
+                                folders[fld.GetStringValue()]++;
+                            else folders.Add(fld.GetStringValue(), 1);
                         }
                         qu.cache_folders = folders;
                     }
@@ -986,7 +995,7 @@ namespace SearchEngine
                         {
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
 
-                            foreach (Lucene.Net.Documents.IFieldable FCD in hitDoc.GetFields())
+                            foreach (IIndexableField FCD in hitDoc.Fields)
                                 if (FCD.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53") && !(request.IgnoredFacet(FCD.Name)))
                                 {
                                     Dictionary<string, int> actualCounters;
@@ -998,12 +1007,12 @@ namespace SearchEngine
                                         facetDic.Add(FCD.Name, actualCounters);
                                     }
 
-                                    if (actualCounters.ContainsKey(FCD.StringValue))
-                                        actualCounters[FCD.StringValue]++;
+                                    if (actualCounters.ContainsKey(FCD.GetStringValue()))
+                                        actualCounters[FCD.GetStringValue()]++;
                                     else
                                     {
                                         if (actualCounters.Count < c_max_hitsPerFacet)
-                                            actualCounters.Add(FCD.StringValue, 1);
+                                            actualCounters.Add(FCD.GetStringValue(), 1);
                                     }
                                 }
                             if (facetDic.Count >= c_max_facetsPerQuery) break;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Melnotro.Sdk.DxpAppServer;
 using System.Xml.Serialization;
 using System.IO;
-using Melnotro.NetConfiguration.Classes;
+using Melnotro.Classes;
 
 namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 {

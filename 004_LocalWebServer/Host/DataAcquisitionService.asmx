@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Melnotro.DxpAppServer.DataAcquisition.DataAcquisitionService, Melnotro.DxpAppServer.DataAcquisition" %>

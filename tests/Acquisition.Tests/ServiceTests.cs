@@ -1,0 +1,127 @@
+using System;
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace Melnotro.Tests
+{
+    /// <summary>
+    /// The server with the hand-written source and target vaults under its data folder, and a
+    /// non-system filter plug-in (the shipped filters are all system filters).
+    /// </summary>
+    public class AcquisitionFixture : ServerFixture
+    {
+        public AcquisitionFixture()
+        {
+            Vaults.WriteBoth(DataPath);
+            Vaults.SetTargetVault(HostPath, DataPath);
+            string bin = Path.Combine(HostPath, "bin");
+            Directory.CreateDirectory(Path.Combine(bin, "plugins"));
+            CompilerResults plugin = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters(new[] { Path.Combine(bin, "Melnotro.Sdk.DxpAppServer.dll") }, Path.Combine(bin, "plugins", "SampleFilter.dll")),
+                "public class SampleFilter : Melnotro.Sdk.DxpAppServer.AcquisitionFilterAbstract { public SampleFilter() { Guid = \"SAMPLE\"; Name = \"Sample\"; } }");
+            if (plugin.Errors.HasErrors)
+                throw new InvalidOperationException(plugin.Errors[0].ToString());
+        }
+    }
+
+    public class ServiceTests : IClassFixture<AcquisitionFixture>
+    {
+        public static readonly XNamespace M = "http://melnotro.com/";
+        private readonly AcquisitionFixture server;
+
+        public ServiceTests(AcquisitionFixture server)
+        {
+            this.server = server;
+        }
+
+        private XDocument Call(string method, string innerXml)
+        {
+            return Call(server, method, innerXml);
+        }
+
+        public static XDocument Call(ServerFixture server, string method, string innerXml)
+        {
+            return Soap.Call(server.Url("DataAcquisitionService.asmx"), M.NamespaceName, method, innerXml);
+        }
+
+        /// <summary>The trees of C1R1 from the source vault (named by its file URL).</summary>
+        public static XDocument GetAcuisitionData(ServerFixture server)
+        {
+            return Call(server, "GetAcuisitionData", "<sourceVaultUrl>" + new Uri(Path.Combine(server.DataPath, "Source")).AbsoluteUri + "</sourceVaultUrl><sourceVaultGuid>" + Vaults.SourceGuid
+                + "</sourceVaultGuid><sourceVaultSession>s</sourceVaultSession><targetVaultSession>t</targetVaultSession><revisionGuids><string>C1R1</string></revisionGuids>");
+        }
+
+        /// <summary>"Kind SourceGuid State" of each node, depth-first, one dot per level below the root.</summary>
+        public static string[] Outline(XElement parent, string indent = "")
+        {
+            return parent.Elements(M + "Items").Elements(M + "AcquisitionNodeAbstract")
+                .SelectMany(n => new[] { indent + n.Element(M + "Kind").Value + " " + n.Element(M + "SourceGuid").Value + " " + n.Element(M + "State").Value }.Concat(Outline(n, indent + ".")))
+                .ToArray();
+        }
+
+        [Fact]
+        public void GetAcuisitionDataGivesFullAndNormalizedTrees()
+        {
+            XDocument answer = GetAcuisitionData(server);
+            XElement full = answer.Descendants(M + "fullTree").Single(), normalized = answer.Descendants(M + "normalizedTree").Single();
+
+            Assert.Equal(new[] { Vaults.SourceGuid, Vaults.TargetGuid }, new[] { full.Element(M + "SourceVaultGuid").Value, full.Element(M + "TargetVaultGuid").Value });
+            Assert.Equal(new[] {
+                "Revision C1R1 New", ".Item C1 New", "..ItemLink IL1 New", "...Item FP1 Acquired", "....Revision FP1R2 New",
+                ".RevisionLink RL1 New", "..Revision SYM1R1 Acquired", "...Item SYM1 Acquired", ".RevisionLink RL2 New", "..Revision FP1R2 New", "...Item FP1 Acquired" }, Outline(full));
+            Assert.Equal(new[] {
+                "Item FP1 Acquired", ".Revision FP1R2 New", "Item SYM1 Acquired", ".Revision SYM1R1 Acquired",
+                "Item C1 New", ".ItemLink IL1 New", ".Revision C1R1 New", "..RevisionLink RL1 New", "..RevisionLink RL2 New" }, Outline(normalized));
+            // acquired nodes carry the target's objects, new ones new objects
+            XElement[] targets = normalized.Elements(M + "Items").Elements().Select(n => n.Element(M + "TargetVaultData")).ToArray();
+            Assert.Equal(new[] { "T-FP1", "T-SYM1" }, targets.Take(2).Select(t => t.Element(M + "GUID").Value));
+            Assert.Equal(@"[ContentCart]\Components", targets[2].Element(M + "FolderGUID").Value);
+            Assert.Equal("10k", full.Element(M + "Items").Elements().Single().Element(M + "SourceVaultData").Descendants(M + "Value").Single().Value);
+
+            // the archives of the non-component revisions land in the file cache
+            string cache = Path.Combine(Path.GetTempPath(), "VaultFileCache", Vaults.SourceGuid);
+            for (int i = 0; i < 50 && !(File.Exists(Path.Combine(cache, "SYM1R1", "SYM1R1.zip")) && File.Exists(Path.Combine(cache, "FP1R2", "FP1R2.zip"))); i++)
+                Thread.Sleep(200);
+            Assert.Equal(new[] { "FP1R2", "SYM1R1" }, Directory.GetDirectories(cache).Select(Path.GetFileName).OrderBy(d => d));
+        }
+
+        [Fact]
+        public void FilterSettingsSurviveARestartAndAnUnknownFilterIsRefused()
+        {
+            string item = "<Params><AcquisitionFilterParameter><Items><ParameterItem><Name>NEWCOLOR</Name><Value>255</Value></ParameterItem></Items></AcquisitionFilterParameter></Params>";
+            Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>SAMPLE</Guid><Name>Sample</Name><IsSystem>false</IsSystem><IsEnabled>false</IsEnabled>" + item + "</filterSettings>")));
+            server.Restart();
+
+            XElement settings = Call("GetFilterSettings", "").Descendants(M + "AcquisitionFilterSettings").Single();
+            Assert.Equal(new[] { "SAMPLE", "false" }, new[] { "Guid", "IsEnabled" }.Select(e => settings.Element(M + e).Value));
+            Assert.Equal(new[] { "NEWCOLOR", "255" }, settings.Descendants(M + "ParameterItem").Single().Elements().Select(e => e.Value));
+
+            XElement fault = Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>NONE</Guid><Name>None</Name><IsSystem>false</IsSystem><IsEnabled>true</IsEnabled></filterSettings>"));
+            Assert.Contains("Unknow filter None with Guid NONE", fault.Value);
+        }
+
+        [Fact]
+        public void GetServerDefaultsListsTheTenDefaultsAndTestTouchesTheFilters()
+        {
+            XElement[] defaults = Call("GetServerDefaults", "").Descendants(M + "AcquisitionServerDefault").ToArray();
+            Assert.Equal(10, defaults.Length);
+            Assert.Contains(defaults, d => d.Element(M + "ContentTypeGuid").Value == Vaults.Symbol && d.Element(M + "FolderPath").Value == @"[ContentCart]\Components\Models\Symbols"
+                && d.Element(M + "ItemNamingTemplate").Value == "SYM-{00000}");
+            Assert.Null(Soap.FaultDetail(Call("Test", "<data>x</data>")));
+        }
+
+        [Fact]
+        public void ApplicationStartIsLoggedInTheDailyLogFile()
+        {
+            Call("GetServerDefaults", "");
+            string log = Path.Combine(server.DataPath, "logs", "DataAcquisition", DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            using (StreamReader r = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                Assert.Contains("INFO --> Application_Start", r.ReadToEnd());
+        }
+    }
+}
