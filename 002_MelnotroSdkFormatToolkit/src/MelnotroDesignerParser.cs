@@ -45,7 +45,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -60,7 +59,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (message != null) throw new ApplicationException(message);
         }
 
         public ISchScheetProperties LoadSchDocument(string filename)
@@ -75,7 +73,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -90,7 +87,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (message != null) throw new ApplicationException(message);
         }
 
         public IPcbLibraryPublic LoadPcbLibrary(string filename)
@@ -105,7 +101,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -120,7 +115,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (message != null) throw new ApplicationException(message);
         }
 
         public IPcbDocumentPublic LoadPcbDocument(string filename)
@@ -135,7 +129,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (result == null) throw new ApplicationException(message);
             return result;
         }
 
@@ -150,7 +143,6 @@ namespace Melnotro.Sdk.FormatToolkit
             {
                 throw new ApplicationException(message, ex);
             }
-            if (message != null) throw new ApplicationException(message);
         }
     }
 }

@@ -89,12 +89,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                             byte objectPrimitiveType = primitiveObject.GetPrimetiveType();
 
                             // designator is a special case as it has the same type as other text objects.
-                            if (objectPrimitiveType == (byte)PcbDefinitions.PcbRecordsObjectKind.Text)
+                            if (objectPrimitiveType == (byte)MelnotroPrimitiveType.TextObject)
                             {
                                 IPcbPrimitivesTextObject primitiveTextObject = primitiveObject as IPcbPrimitivesTextObject;
 
                                 // Check that a text was requested and that its designator flag matches.
-                                if (primitiveType == (byte)PcbDefinitions.PcbRecordsObjectKind.Text &&
+                                if (primitiveType == (byte)MelnotroPrimitiveType.TextObject &&
                                     primitiveTextIsDesignator == primitiveTextObject.GetIsDesignator())
                                     ProcessPrimitiveLayer(primitiveObject, startPrimitiveLayer, endPrimitveLayer);
                             }
@@ -130,7 +130,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                         primitiveType = GetPrimitiveType(filterParameters.Items[i].Value);
                         if (primitiveType == DesignatorObject)
                         {
-                            primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Text;
+                            primitiveType = (byte)MelnotroPrimitiveType.TextObject;
                             textIsDesignator = true;
                         }
                         break;
@@ -153,25 +153,25 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
             switch (primitiveName.ToUpper())
             {
                 case PcbPrimitiveNames.ArcObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Arc;
+                    primitiveType = (byte)MelnotroPrimitiveType.ArcObject;
                 	break;
                 case PcbPrimitiveNames.PadObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Pad;
+                    primitiveType = (byte)MelnotroPrimitiveType.PadObject;
                 	break;
                 case PcbPrimitiveNames.ViaObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Via;
+                    primitiveType = (byte)MelnotroPrimitiveType.ViaObject;
                 	break;
                 case PcbPrimitiveNames.TrackObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Track;
+                    primitiveType = (byte)MelnotroPrimitiveType.TrackObject;
                 	break;
                 case PcbPrimitiveNames.TextObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Text;
+                    primitiveType = (byte)MelnotroPrimitiveType.TextObject;
                     break;
                 case PcbPrimitiveNames.FillObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.Fill;
+                    primitiveType = (byte)MelnotroPrimitiveType.FillObject;
                     break;
                 case PcbPrimitiveNames.ComponentBodyObject:
-                    primitiveType = (byte)PcbDefinitions.PcbRecordsObjectKind.ComponentBody;
+                    primitiveType = (byte)MelnotroPrimitiveType.ComponentBodyObject;
                     break;
                 case PcbPrimitiveNames.DesignatorObject:
                     primitiveType = DesignatorObject;

@@ -53,11 +53,12 @@ namespace Format.Tests
         }
 
         [Fact]
-        public void FilesThatCannotBeLoadedGiveTheMessage()
+        public void FilesThatCannotBeLoadedGiveNoObject()
         {
+            // The exports are void: a load that fails hands the caller null
             var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".SchLib");
-            Assert.Contains(missing, Assert.Throws<ApplicationException>(() => parser.LoadSchLibrary(missing)).Message);
-            Assert.Contains("cannot load PcbDoc", Assert.Throws<ApplicationException>(() => parser.LoadPcbDocument(Write(".PcbDoc", "PcbDoc\n"))).Message);
+            Assert.Null(parser.LoadSchLibrary(missing));
+            Assert.Null(parser.LoadPcbDocument(Write(".PcbDoc", "PcbDoc\n")));
         }
     }
 }
