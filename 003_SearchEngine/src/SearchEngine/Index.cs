@@ -254,8 +254,6 @@ namespace SearchEngine
                 string name = term.Field;
 
                 SchemaField schemaField = schema.Fields.GetSchemaFieldByName(name, false);
-                if (schemaField == null)
-                    continue;
                 switch (schemaField.FieldType)
                 {
                     case FieldType.IntegerType:

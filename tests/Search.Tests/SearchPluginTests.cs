@@ -1,0 +1,153 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security;
+using System.Threading;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Melnotro.Tests
+{
+    /// <summary>
+    /// LocalWebServer without the search data that a run from out/ may have left in Host/App_Data
+    /// (read at the application's first request, so removing it after the start is in time).
+    /// </summary>
+    public class SearchFixture : ServerFixture
+    {
+        public SearchFixture()
+        {
+            string data = Path.Combine(HostPath, "App_Data");
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+    }
+
+    /// <summary>
+    /// LocalWebServer whose SearchIndexQueue plug-in reads events from the Eds stand-in (out/Eds) on a free
+    /// port: eds.localhost must name this machine (/etc/hosts).
+    /// </summary>
+    public class EdsFixture : SearchFixture, IDisposable
+    {
+        public int EdsPort { get; private set; }
+        private Process eds;
+
+        public EdsFixture() : this(true)
+        {
+        }
+
+        protected EdsFixture(bool startEds)
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            EdsPort = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            if (startEds)
+            {
+                eds = Process.Start(new ProcessStartInfo("mono", "Eds.exe " + EdsPort) { WorkingDirectory = Path.Combine(Root, "Eds"), UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+                eds.StandardOutput.ReadLine();
+            }
+            string config = Path.Combine(HostPath, "web.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("localhost:8087", "localhost:" + EdsPort));
+            Restart();
+        }
+
+        public new void Dispose()
+        {
+            if (eds != null)
+            {
+                eds.StandardInput.WriteLine();
+                if (!eds.WaitForExit(10000))
+                    eds.Kill();
+            }
+            base.Dispose();
+        }
+    }
+
+    public class NoEdsFixture : EdsFixture
+    {
+        public NoEdsFixture() : base(false)
+        {
+        }
+    }
+
+    public class SearchPluginTests : IClassFixture<EdsFixture>
+    {
+        private readonly EdsFixture server;
+
+        public SearchPluginTests(EdsFixture server)
+        {
+            this.server = server;
+        }
+
+        private XDocument Eds(string method, string inner)
+        {
+            return Soap.Call("http://127.0.0.1:" + server.EdsPort + "/", SearchTests.T.NamespaceName, method, inner);
+        }
+
+        private void Send(string json)
+        {
+            Eds("SendEvent", "<ChannelName>SearchIndex</ChannelName><Content>" + SecurityElement.Escape(json) + "</Content>");
+        }
+
+        private string Found(string query)
+        {
+            return SearchTests.Values(SearchTests.Call(server, "Query", "<indexName>events</indexName><request><Query>" + query
+                + "</Query><FieldsToSearchIn><string>Title</string></FieldsToSearchIn><PageSize>10</PageSize></request>"), "Id");
+        }
+
+        /// <summary>Waits up to 20 s (ten timer periods) for the plug-in to apply the events</summary>
+        private static void WaitFor(string expected, Func<string> actual)
+        {
+            for (int i = 0; i < 40 && actual() != expected; i++)
+                Thread.Sleep(500);
+            Assert.Equal(expected, actual());
+        }
+
+        [Fact]
+        public void EventsKeepTheIndexUpToDate()
+        {
+            // S10
+            Assert.StartsWith("SearchIndexQueue.Queue: <channel>SearchIndex</channle>", SearchTests.Result(SearchTests.Call(server, "ReloadPlugins", ""), "ReloadPluginsResult"));
+            SearchTests.Call(server, "AddIndex", "<indexName>events</indexName><schema><Fields>" + SearchTests.Field("Id", index: "IndexNoAnalyze", key: true) + SearchTests.Field("Title") + "</Fields></schema>");
+            Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e1\",\"Title\":\"green relay\"}}");
+            Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e2\",\"Title\":\"green fuse & more\"}}");
+            WaitFor("e1,e2", () => string.Join(",", Found("green").Split(',').OrderBy(x => x)));
+            Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"DeleteDocument\",\"SearchIndexName\":\"events\",\"KeyField\":\"e1\"}");
+            WaitFor("e2", () => Found("green"));
+
+            // acknowledged once: nothing is left for the listener, and a document removed directly stays removed
+            string read = "<MessageCount>10</MessageCount><ListenerName>" + Environment.MachineName + "-SearchIndexQueue</ListenerName>";
+            WaitFor("0", () => Eds("ReadEvents", read).Descendants(SearchTests.T + "item").Count().ToString());
+            SearchTests.Call(server, "RemoveDocument", "<indexName>events</indexName><keyFieldValue>e2</keyFieldValue>");
+            Thread.Sleep(5000);
+            Assert.Equal("", Found("green"));
+
+            Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"DeleteIndex\",\"SearchIndexName\":\"events\"}");
+            WaitFor("false", () => SearchTests.Result(SearchTests.Call(server, "IndexExists", "<indexName>events</indexName>"), "IndexExistsResult"));
+        }
+    }
+
+    public class SearchPluginNoEdsTests : IClassFixture<NoEdsFixture>
+    {
+        private readonly NoEdsFixture server;
+
+        public SearchPluginNoEdsTests(NoEdsFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void UnreachableEventServerLeavesTheServerAnswering()
+        {
+            string line = SearchTests.Result(SearchTests.Call(server, "ReloadPlugins", ""), "ReloadPluginsResult");
+            Assert.StartsWith("SearchIndexQueue.Queue: ", line);
+            Assert.DoesNotContain("<channel>", line);
+            // the timer's failing actions are logged, the process goes on
+            Thread.Sleep(5000);
+            Assert.Equal("false", SearchTests.Result(SearchTests.Call(server, "IndexExists", "<indexName>none</indexName>"), "IndexExistsResult"));
+        }
+    }
+}
