@@ -15,7 +15,7 @@ namespace Melnotro.Tests
 
         public BuilderTests()
         {
-            Vaults.WriteBoth(root);
+            Vaults.WriteBoth(root, Vaults.SourceGuid);
             source = VaultManager.RegisterVault(Path.Combine(root, "Source"), "s");
             target = VaultManager.RegisterVault(Path.Combine(root, "Target"), "t");
         }
@@ -36,16 +36,16 @@ namespace Melnotro.Tests
             AcquisitionTree tree = new AcquisitionTreeBuilder(source, target).BuildFromFolders("F1");
             Assert.Equal(new[] {
                 "Folder F1", ".Folder F2", "..Item SYM1", "...Revision SYM1R1", "..Item FP1", "...Revision FP1R2",
-                ".Item C1", "..Revision C1R1", "...RevisionLink RL1", "....Revision SYM1R1", ".....Item SYM1", "...RevisionLink RL2", "....Revision FP1R2", ".....Item FP1",
+                ".Item CMP1", "..Revision CMP1R1", "...RevisionLink RL1", "....Revision SYM1R1", ".....Item SYM1", "...RevisionLink RL2", "....Revision FP1R2", ".....Item FP1",
                 "..ItemLink IL1", "...Item FP1", "....Revision FP1R2" }, Outline(tree.Items));
         }
 
         [Fact]
         public void BuildNormilizedNamesNewRevisionsFromTheTargetsNamingScheme()
         {
-            AcquisitionTree tree = new AcquisitionTreeBuilder(source, target).BuildNormilized("C1R1");
+            AcquisitionTree tree = new AcquisitionTreeBuilder(source, target).BuildNormilized("CMP1R1");
             var revisions = tree.Recursive().OfType<AcquisitionNodeRevision>().ToDictionary(r => r.SourceGuid, r => r.TargetVaultData.RevisionId);
-            Assert.Equal("1", revisions["C1R1"]);      // a new item: the scheme's initial ID (source: 3)
+            Assert.Equal("1", revisions["CMP1R1"]);      // a new item: the scheme's initial ID (source: 3)
             Assert.Equal("8", revisions["FP1R2"]);     // an acquired item: after its effective target revision 7
             Assert.Equal("1", revisions["SYM1R1"]);    // acquired: the target's own
         }
@@ -55,12 +55,12 @@ namespace Melnotro.Tests
         {
             Assert.Equal(new[] { "F1" }, source.GetFolders("(HRID = 'Components') AND (ParentFolderGUID = '' OR ParentFolderGUID IS NULL)").ToGuidList());
             Assert.Empty(source.GetFolders("(HRID = 'Models') AND (ParentFolderGUID = '' OR ParentFolderGUID IS NULL)"));
-            Assert.Equal(new[] { "RL2", "RL1" }, source.GetItemRevisionLinks("ParentItemRevisionGUID IN ('C1R1') ORDER BY ChildItemRevisionGUID", null).Select(l => l.GUID));
+            Assert.Equal(new[] { "RL2", "RL1" }, source.GetItemRevisionLinks("ParentItemRevisionGUID IN ('CMP1R1') ORDER BY ChildItemRevisionGUID", null).Select(l => l.GUID));
             Assert.Empty(source.GetItemRevisions("GUID IN ()", null));
             // the effective revision is the latest released one (FP1R3 is not released)
             VaultItem item = source.GetItems("GUID IN ('FP1')", new VaultRequestOptions(VaultRequestOption.IncludeEffectiveLatestItemRevision)).Single();
             Assert.Equal("FP1R2", item.EffectiveRevision().GUID);
-            Assert.Equal(new[] { "T-FP1" }, target.GetAcqusitionPointers("SourceVault = '" + Vaults.SourceGuid + "' AND SourceGUID IN ('FP1','C1')").Select(p => p.GUID));
+            Assert.Equal(new[] { "T-FP1" }, target.GetAcqusitionPointers("SourceVault = '" + Vaults.SourceGuid + "' AND SourceGUID IN ('FP1','CMP1')").Select(p => p.GUID));
         }
 
         [Fact]
@@ -86,7 +86,7 @@ namespace Melnotro.Tests
             {
                 string other = Vaults.Write(Path.Combine(root, link.Substring(0, 4)), Guid.NewGuid().ToString(), Vaults.SourceRows.Replace(link, link + " ChildVaultGUID='OTHER'"));
                 AcquisitionTreeBuilder builder = new AcquisitionTreeBuilder(VaultManager.RegisterVault(other, "s"), target);
-                Exception e = Assert.Throws<ApplicationException>(() => builder.BuildFromRevisions(new[] { "C1R1" }.ToList()));
+                Exception e = Assert.Throws<ApplicationException>(() => builder.BuildFromRevisions(new[] { "CMP1R1" }.ToList()));
                 Assert.Equal(link.Split(' ')[0].Replace("Link", " links") + " to external vaults are not supported.", e.Message);
             }
         }

@@ -11,13 +11,13 @@ namespace Melnotro.Tests
 {
     /// <summary>
     /// The server with the hand-written source and target vaults under its data folder, and a
-    /// non-system filter plug-in (the shipped filters are all system filters).
+    /// non-system filter plug-in of its own.
     /// </summary>
     public class AcquisitionFixture : ServerFixture
     {
         public AcquisitionFixture()
         {
-            Vaults.WriteBoth(DataPath);
+            Vaults.WriteBoth(DataPath, Vaults.SourceGuid);
             Vaults.SetTargetVault(HostPath, DataPath);
             string bin = Path.Combine(HostPath, "bin");
             Directory.CreateDirectory(Path.Combine(bin, "plugins"));
@@ -49,11 +49,20 @@ namespace Melnotro.Tests
             return Soap.Call(server.Url("DataAcquisitionService.asmx"), M.NamespaceName, method, innerXml);
         }
 
-        /// <summary>The trees of C1R1 from the source vault (named by its file URL).</summary>
-        public static XDocument GetAcuisitionData(ServerFixture server)
+        /// <summary>The trees of the revisions from the source vault (named by its file URL).</summary>
+        public static XDocument GetAcuisitionData(ServerFixture server, params string[] revisions)
         {
             return Call(server, "GetAcuisitionData", "<sourceVaultUrl>" + new Uri(Path.Combine(server.DataPath, "Source")).AbsoluteUri + "</sourceVaultUrl><sourceVaultGuid>" + Vaults.SourceGuid
-                + "</sourceVaultGuid><sourceVaultSession>s</sourceVaultSession><targetVaultSession>t</targetVaultSession><revisionGuids><string>C1R1</string></revisionGuids>");
+                + "</sourceVaultGuid><sourceVaultSession>s</sourceVaultSession><targetVaultSession>t</targetVaultSession><revisionGuids>"
+                + string.Concat(revisions.Select(r => "<string>" + r + "</string>")) + "</revisionGuids>");
+        }
+
+        /// <summary>GetAcuisitionData of the revisions, then ExecuteTree of its normalized tree.</summary>
+        public static XDocument ExecuteTree(ServerFixture server, params string[] revisions)
+        {
+            XElement tree = GetAcuisitionData(server, revisions).Descendants(M + "normalizedTree").Single();
+            tree.Name = M + "acquisitionTree";
+            return Call(server, "ExecuteTree", "<sourceVaultSession>s</sourceVaultSession><targetVaultSession>t</targetVaultSession>" + tree);
         }
 
         /// <summary>"Kind SourceGuid State" of each node, depth-first, one dot per level below the root.</summary>
@@ -67,16 +76,16 @@ namespace Melnotro.Tests
         [Fact]
         public void GetAcuisitionDataGivesFullAndNormalizedTrees()
         {
-            XDocument answer = GetAcuisitionData(server);
+            XDocument answer = GetAcuisitionData(server, "CMP1R1");
             XElement full = answer.Descendants(M + "fullTree").Single(), normalized = answer.Descendants(M + "normalizedTree").Single();
 
             Assert.Equal(new[] { Vaults.SourceGuid, Vaults.TargetGuid }, new[] { full.Element(M + "SourceVaultGuid").Value, full.Element(M + "TargetVaultGuid").Value });
             Assert.Equal(new[] {
-                "Revision C1R1 New", ".Item C1 New", "..ItemLink IL1 New", "...Item FP1 Acquired", "....Revision FP1R2 New",
+                "Revision CMP1R1 New", ".Item CMP1 New", "..ItemLink IL1 New", "...Item FP1 Acquired", "....Revision FP1R2 New",
                 ".RevisionLink RL1 New", "..Revision SYM1R1 Acquired", "...Item SYM1 Acquired", ".RevisionLink RL2 New", "..Revision FP1R2 New", "...Item FP1 Acquired" }, Outline(full));
             Assert.Equal(new[] {
                 "Item FP1 Acquired", ".Revision FP1R2 New", "Item SYM1 Acquired", ".Revision SYM1R1 Acquired",
-                "Item C1 New", ".ItemLink IL1 New", ".Revision C1R1 New", "..RevisionLink RL1 New", "..RevisionLink RL2 New" }, Outline(normalized));
+                "Item CMP1 New", ".ItemLink IL1 New", ".Revision CMP1R1 New", "..RevisionLink RL1 New", "..RevisionLink RL2 New" }, Outline(normalized));
             // acquired nodes carry the target's objects, new ones new objects
             XElement[] targets = normalized.Elements(M + "Items").Elements().Select(n => n.Element(M + "TargetVaultData")).ToArray();
             Assert.Equal(new[] { "T-FP1", "T-SYM1" }, targets.Take(2).Select(t => t.Element(M + "GUID").Value));
@@ -97,7 +106,7 @@ namespace Melnotro.Tests
             Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>SAMPLE</Guid><Name>Sample</Name><IsSystem>false</IsSystem><IsEnabled>false</IsEnabled>" + item + "</filterSettings>")));
             server.Restart();
 
-            XElement settings = Call("GetFilterSettings", "").Descendants(M + "AcquisitionFilterSettings").Single();
+            XElement settings = Call("GetFilterSettings", "").Descendants(M + "AcquisitionFilterSettings").Single(s => s.Element(M + "Guid").Value == "SAMPLE");
             Assert.Equal(new[] { "SAMPLE", "false" }, new[] { "Guid", "IsEnabled" }.Select(e => settings.Element(M + e).Value));
             Assert.Equal(new[] { "NEWCOLOR", "255" }, settings.Descendants(M + "ParameterItem").Single().Elements().Select(e => e.Value));
 
