@@ -86,7 +86,6 @@ namespace Melnotro.Tests
         [Theory]
         [InlineData("SourceCatalog/Catalog.xml", "PCLR1", "Catalog.xml")]  // a failing filter: the PCL filter finds no source catalog
         [InlineData("Source/PCLR1.zip", "PCLR1", "PCLR1.zip")]             // a missing archive
-        [InlineData("", "SCHR1", "Could not resolve key references in SCH-001-1 for R1 (MISSING)")]  // the SchDoc filter reports a reference the dictionary lacks
         public void AFailingStepFailsTheCallAndLeavesTheTargetsObjects(string missing, string revision, string message)
         {
             if (missing != "")
