@@ -28,8 +28,8 @@ namespace Melnotro.Tests
         [Fact]
         public void ServesTheHostApplication()
         {
-            // web.config exists in Host and the application refuses to serve it; an unknown name is not found
-            Assert.Equal(HttpStatusCode.Forbidden, Get(server.Url("web.config")));
+            // the application describes its web service; an unknown name is not found
+            Assert.Equal(HttpStatusCode.OK, Get(server.Url("SearchService.asmx?wsdl")));
             Assert.Equal(HttpStatusCode.NotFound, Get(server.Url("NoSuchPage.aspx")));
         }
     }
