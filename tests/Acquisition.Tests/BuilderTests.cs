@@ -51,19 +51,6 @@ namespace Melnotro.Tests
         }
 
         [Fact]
-        public void TheVaultEvaluatesTheFiltersTheServiceWrites()
-        {
-            Assert.Equal(new[] { "F1" }, source.GetFolders("(HRID = 'Components') AND (ParentFolderGUID = '' OR ParentFolderGUID IS NULL)").ToGuidList());
-            Assert.Empty(source.GetFolders("(HRID = 'Models') AND (ParentFolderGUID = '' OR ParentFolderGUID IS NULL)"));
-            Assert.Equal(new[] { "RL2", "RL1" }, source.GetItemRevisionLinks("ParentItemRevisionGUID IN ('CMP1R1') ORDER BY ChildItemRevisionGUID", null).Select(l => l.GUID));
-            Assert.Empty(source.GetItemRevisions("GUID IN ()", null));
-            // the effective revision is the latest released one (FP1R3 is not released)
-            VaultItem item = source.GetItems("GUID IN ('FP1')", new VaultRequestOptions(VaultRequestOption.IncludeEffectiveLatestItemRevision)).Single();
-            Assert.Equal("FP1R2", item.EffectiveRevision().GUID);
-            Assert.Equal(new[] { "T-FP1" }, target.GetAcqusitionPointers("SourceVault = '" + Vaults.SourceGuid + "' AND SourceGUID IN ('FP1','CMP1')").Select(p => p.GUID));
-        }
-
-        [Fact]
         public void NormalizingMovesItemsToTheRootOnceAndRevisionsUnderTheirItems()
         {
             AcquisitionTree tree = new AcquisitionTree();

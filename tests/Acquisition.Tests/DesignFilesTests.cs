@@ -28,7 +28,8 @@ namespace Melnotro.Tests
         {
             new[] { "RSHT", "Sheet.SchDoc", "SchDoc|ReleaseVaultGuid={source}|ReleaseItemGuid=ISHT|ItemRevisionGuid=RSHT\n"
                 + "Component|DesignItemId=R1|VaultGuid={source}|ItemGuid=ICMP|RevisionGuid=RCMP|SymbolVaultGuid={source}|SymbolItemGuid=ISYM|SymbolRevisionGuid=RSYM\n"
-                + "Implementation|Owner=0|ModelName=SOT23|ModelVaultGuid={source}|ModelItemGuid=IFP|ModelRevisionGuid=RFP\nPin|Owner=0|Color=255\nLine|Owner=0|Color=255\n" },
+                + "Implementation|Owner=0|ModelName=SOT23|ModelVaultGuid={source}|ModelItemGuid=IFP|ModelRevisionGuid=RFP\nPin|Owner=0|Color=255\nLine|Owner=0|Color=255\n"
+                + "SheetSymbol|VaultGuid={source}|ItemGuid=ISYM|RevisionGuid=RSYM|DesignItemId=S1\n" },
             new[] { "RSYM", "Symbols.SchLib", "SchLib|ReleaseVaultGuid={source}|PropsVaultGuid=ISYM|PropsRevisionGuid=RSYM\n"
                 + "Component|DesignItemId=RES|VaultGuid={source}|ItemGuid=ISYM|RevisionGuid=RSYM\nPin|Owner=0|Color=255\nLine|Owner=0|Color=255\n" },
             new[] { "RFP", "Footprints.PcbLib", "PcbLib|VaultGuid={source}\nComponent|VaultGuid={source}|ItemGuid=IFP|ItemRevisionGuid=RFP\n"
@@ -51,14 +52,6 @@ namespace Melnotro.Tests
                     w.Write(archive[2].Replace("{source}", source));
             }
             target = Vaults.Write(Path.Combine(server.DataPath, "Target"), Vaults.TargetGuid, "");
-        }
-
-        /// <summary>GetAcuisitionData of the revisions, then ExecuteTree of its normalized tree.</summary>
-        private XDocument Execute(params string[] revisions)
-        {
-            XElement tree = ServiceTests.GetAcuisitionData(server, revisions).Descendants(ServiceTests.M + "normalizedTree").Single();
-            tree.Name = ServiceTests.M + "acquisitionTree";
-            return ServiceTests.Call(server, "ExecuteTree", "<sourceVaultSession>s</sourceVaultSession><targetVaultSession>t</targetVaultSession>" + tree);
         }
 
         /// <summary>The target's GUID of a source object (its acquisition pointer), the target vault's for the source vault.</summary>
@@ -99,7 +92,7 @@ namespace Melnotro.Tests
         [Fact]
         public void SheetSymbolAndFootprintLibrariesNameTheTargetsGuids()
         {
-            Assert.Null(Soap.FaultDetail(Execute("RSHT", "RCMP", "RSYM", "RFP")));
+            Assert.Null(Soap.FaultDetail(ServiceTests.ExecuteTree(server, "RSHT", "RCMP", "RSYM", "RFP")));
 
             string sheetRevision = (string)XElement.Load(Path.Combine(target, "vault.xml")).Elements("Revision").Single(r => (string)r.Attribute("GUID") == T("RSHT")).Attribute("HRID");
             Assert.Equal(Replaced(0).Replace("=R1|", "=" + sheetRevision + "|").Replace(T("RSYM") + "\n", T("RSYM") + "|SourceLibraryName=Target\n"), Acquired("RSHT"));
@@ -114,14 +107,14 @@ namespace Melnotro.Tests
             Save(ColorReplacer, "FILLTYPE=Pin OLDCOLOR=FF NEWCOLOR=FF00");
             try
             {
-                Assert.Null(Soap.FaultDetail(Execute("RSHT", "RCMP", "RSYM", "RFP")));
+                Assert.Null(Soap.FaultDetail(ServiceTests.ExecuteTree(server, "RSHT", "RCMP", "RSYM", "RFP")));
             }
             finally
             {
                 Save(LayerChanger);
                 Save(ColorReplacer);
             }
-            Assert.EndsWith("Pin|Owner=0|Color=65280\nLine|Owner=0|Color=255\n", Acquired("RSHT"));
+            Assert.Contains("Pin|Owner=0|Color=65280\nLine|Owner=0|Color=255\n", Acquired("RSHT"));
             Assert.EndsWith("Pin|Owner=0|Color=65280\nLine|Owner=0|Color=255\n", Acquired("RSYM"));
             Assert.EndsWith("Text|Owner=0|Layer=33|IsDesignator=1\nTrack|Owner=0|Layer=57\n", Acquired("RFP"));
         }
@@ -129,7 +122,7 @@ namespace Melnotro.Tests
         [Fact]
         public void ASheetNamingAGuidOutsideTheTreeFailsTheCall()
         {
-            XElement fault = Soap.FaultDetail(Execute("RSHT", "RSYM", "RFP"));
+            XElement fault = Soap.FaultDetail(ServiceTests.ExecuteTree(server, "RSHT", "RSYM", "RFP"));
             Assert.Contains("Could not resolve key references in SCH-001-1 for R1 (ICMP)", fault.Element("ExceptionMessage").Value);
         }
     }

@@ -84,15 +84,14 @@ namespace Melnotro.Tests
         /// added; the items, revisions, links, pointers and archives stay as they were.
         /// </summary>
         [Theory]
-        [InlineData("SourceCatalog/Catalog.xml", "PCLR1", "Catalog.xml")]  // a failing filter: the PCL filter finds no source catalog
-        [InlineData("Source/PCLR1.zip", "PCLR1", "PCLR1.zip")]             // a missing archive
-        public void AFailingStepFailsTheCallAndLeavesTheTargetsObjects(string missing, string revision, string message)
+        [InlineData("SourceCatalog/Catalog.xml", "Catalog.xml")]  // a failing filter: the PCL filter finds no source catalog
+        [InlineData("Source/PCLR1.zip", "PCLR1.zip")]             // a missing archive
+        public void AFailingStepFailsTheCallAndLeavesTheTargetsObjects(string missing, string message)
         {
-            if (missing != "")
-                File.Delete(Path.Combine(server.DataPath, missing));
+            File.Delete(Path.Combine(server.DataPath, missing));
             string[] before = Vaults.Objects(target);
 
-            XElement fault = Soap.FaultDetail(ServiceTests.ExecuteTree(server, "CMP1R1", revision));
+            XElement fault = Soap.FaultDetail(ServiceTests.ExecuteTree(server, "CMP1R1", "PCLR1"));
             Assert.Contains(message, fault.Element("ExceptionMessage").Value);
             Assert.Equal(before, Vaults.Objects(target));
         }

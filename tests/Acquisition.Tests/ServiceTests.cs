@@ -1,17 +1,14 @@
 using System;
-using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
-using Microsoft.CSharp;
 using Xunit;
 
 namespace Melnotro.Tests
 {
     /// <summary>
-    /// The server with the hand-written source and target vaults under its data folder, and a
-    /// non-system filter plug-in of its own.
+    /// The server with the hand-written source and target vaults under its data folder.
     /// </summary>
     public class AcquisitionFixture : ServerFixture
     {
@@ -19,13 +16,6 @@ namespace Melnotro.Tests
         {
             Vaults.WriteBoth(DataPath, Vaults.SourceGuid);
             Vaults.SetTargetVault(HostPath, DataPath);
-            string bin = Path.Combine(HostPath, "bin");
-            Directory.CreateDirectory(Path.Combine(bin, "plugins"));
-            CompilerResults plugin = new CSharpCodeProvider().CompileAssemblyFromSource(
-                new CompilerParameters(new[] { Path.Combine(bin, "Melnotro.Sdk.DxpAppServer.dll") }, Path.Combine(bin, "plugins", "SampleFilter.dll")),
-                "public class SampleFilter : Melnotro.Sdk.DxpAppServer.AcquisitionFilterAbstract { public SampleFilter() { Guid = \"SAMPLE\"; Name = \"Sample\"; } }");
-            if (plugin.Errors.HasErrors)
-                throw new InvalidOperationException(plugin.Errors[0].ToString());
         }
     }
 
@@ -102,12 +92,13 @@ namespace Melnotro.Tests
         [Fact]
         public void FilterSettingsSurviveARestartAndAnUnknownFilterIsRefused()
         {
+            const string layerChanger = "07D691D0-66DE-4E8F-B70A-0AF17B259C13";  // a sample filter of 006 in the plug-ins folder
             string item = "<Params><AcquisitionFilterParameter><Items><ParameterItem><Name>NEWCOLOR</Name><Value>255</Value></ParameterItem></Items></AcquisitionFilterParameter></Params>";
-            Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>SAMPLE</Guid><Name>Sample</Name><IsSystem>false</IsSystem><IsEnabled>false</IsEnabled>" + item + "</filterSettings>")));
+            Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>" + layerChanger + "</Guid><Name>Layer changer</Name><IsSystem>false</IsSystem><IsEnabled>false</IsEnabled>" + item + "</filterSettings>")));
             server.Restart();
 
-            XElement settings = Call("GetFilterSettings", "").Descendants(M + "AcquisitionFilterSettings").Single(s => s.Element(M + "Guid").Value == "SAMPLE");
-            Assert.Equal(new[] { "SAMPLE", "false" }, new[] { "Guid", "IsEnabled" }.Select(e => settings.Element(M + e).Value));
+            XElement settings = Call("GetFilterSettings", "").Descendants(M + "AcquisitionFilterSettings").Single(s => s.Element(M + "Guid").Value == layerChanger);
+            Assert.Equal(new[] { layerChanger, "false" }, new[] { "Guid", "IsEnabled" }.Select(e => settings.Element(M + e).Value));
             Assert.Equal(new[] { "NEWCOLOR", "255" }, settings.Descendants(M + "ParameterItem").Single().Elements().Select(e => e.Value));
 
             XElement fault = Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>NONE</Guid><Name>None</Name><IsSystem>false</IsSystem><IsEnabled>true</IsEnabled></filterSettings>"));
@@ -125,12 +116,17 @@ namespace Melnotro.Tests
         }
 
         [Fact]
-        public void ApplicationStartIsLoggedInTheDailyLogFile()
+        public void ApplicationStartAndFaultsAreLoggedInTheDailyLogFile()
         {
-            Call("GetServerDefaults", "");
-            string log = Path.Combine(server.DataPath, "logs", "DataAcquisition", DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            Call("SaveFilterSettings", "<filterSettings><Guid>LOGGED</Guid><Name>Logged</Name></filterSettings>");
+            string log = Directory.GetFiles(Path.Combine(server.DataPath, "logs", "DataAcquisition"), "*.log").Single();
             using (StreamReader r = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                Assert.Contains("INFO --> Application_Start", r.ReadToEnd());
+            {
+                string text = r.ReadToEnd();
+                Assert.Contains("INFO --> Application_Start", text);
+                Assert.Contains("FATAL --> ", text);
+                Assert.Contains("Unknow filter Logged with Guid LOGGED", text);
+            }
         }
     }
 }

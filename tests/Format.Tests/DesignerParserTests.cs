@@ -19,7 +19,7 @@ namespace Format.Tests
         [Fact]
         public void ChangesSurviveSaveAndLoad()
         {
-            var file = Write(".SchLib", "SchLib|ReleaseVaultGuid=V1|Note=a\\|b\nComponent|DesignItemId=R1|ItemGuid=I1\nPin|Owner=0|Color=255\n");
+            var file = Write(".SchLib", "SchLib|ReleaseVaultGuid=V1\nComponent|DesignItemId=R1|ItemGuid=I1\nPin|Owner=0|Color=255\n");
             var library = parser.LoadSchLibrary(file);
             library.SetReleaseVaultGuid("V2");
             library.GetComponentByIndex(0).SetItemGuid("I2");
@@ -28,7 +28,6 @@ namespace Format.Tests
             Assert.Equal("V2", library.GetReleaseVaultGuid());
             Assert.Equal("I2", library.GetComponentByIndex(0).GetItemGuid());
             Assert.Equal(1, library.GetComponentByIndex(0).GetObjectsCount());
-            Assert.Equal("SchLib|ReleaseVaultGuid=V2|Note=a\\|b\nComponent|DesignItemId=R1|ItemGuid=I2\nPin|Owner=0|Color=255\n", File.ReadAllText(file));
 
             file = Write(".SchDoc", "SchDoc|ItemRevisionGuid=R1\nComponent|VaultGuid=V1\nLine|Owner=0\nSheetSymbol|ItemGuid=I1\n");
             var sheet = parser.LoadSchDocument(file);

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using System.Threading;
 using System.Xml.Linq;
@@ -26,50 +24,25 @@ namespace Melnotro.Tests
     }
 
     /// <summary>
-    /// LocalWebServer whose SearchIndexQueue plug-in reads events from the Eds stand-in (out/Eds) on a free
-    /// port: eds.localhost must name this machine (/etc/hosts).
+    /// LocalWebServer whose SearchIndexQueue plug-in reads events from the Eds stand-in (out/Eds) on the
+    /// fixture's EdsPort: eds.localhost must name this machine (/etc/hosts).
     /// </summary>
-    public class EdsFixture : SearchFixture, IDisposable
+    public class EdsFixture : SearchFixture
     {
-        public int EdsPort { get; private set; }
         private Process eds;
 
-        public EdsFixture() : this(true)
+        public EdsFixture()
         {
+            eds = Process.Start(new ProcessStartInfo("mono", "Eds.exe " + EdsPort) { WorkingDirectory = Path.Combine(Root, "Eds"), UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            eds.StandardOutput.ReadLine();
         }
 
-        protected EdsFixture(bool startEds)
+        public override void Dispose()
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            EdsPort = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            if (startEds)
-            {
-                eds = Process.Start(new ProcessStartInfo("mono", "Eds.exe " + EdsPort) { WorkingDirectory = Path.Combine(Root, "Eds"), UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-                eds.StandardOutput.ReadLine();
-            }
-            string config = Path.Combine(HostPath, "web.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("localhost:8087", "localhost:" + EdsPort));
-            Restart();
-        }
-
-        public new void Dispose()
-        {
-            if (eds != null)
-            {
-                eds.StandardInput.WriteLine();
-                if (!eds.WaitForExit(10000))
-                    eds.Kill();
-            }
+            eds.StandardInput.WriteLine();
+            if (!eds.WaitForExit(10000))
+                eds.Kill();
             base.Dispose();
-        }
-    }
-
-    public class NoEdsFixture : EdsFixture
-    {
-        public NoEdsFixture() : base(false)
-        {
         }
     }
 
@@ -115,6 +88,7 @@ namespace Melnotro.Tests
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e1\",\"Title\":\"green relay\"}}");
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e2\",\"Title\":\"green fuse & more\"}}");
             WaitFor("e1,e2", () => string.Join(",", Found("green").Split(',').OrderBy(x => x)));
+            Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"CloseIndex\",\"SearchIndexName\":\"events\"}");
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"DeleteDocument\",\"SearchIndexName\":\"events\",\"KeyField\":\"e1\"}");
             WaitFor("e2", () => Found("green"));
 
@@ -130,11 +104,11 @@ namespace Melnotro.Tests
         }
     }
 
-    public class SearchPluginNoEdsTests : IClassFixture<NoEdsFixture>
+    public class SearchPluginNoEdsTests : IClassFixture<SearchFixture>
     {
-        private readonly NoEdsFixture server;
+        private readonly SearchFixture server;
 
-        public SearchPluginNoEdsTests(NoEdsFixture server)
+        public SearchPluginNoEdsTests(SearchFixture server)
         {
             this.server = server;
         }

@@ -18,6 +18,8 @@ namespace Melnotro.Tests
         public string HostPath { get { return Path.Combine(Root, "Host"); } }
         public string DataPath { get { return Path.Combine(Root, "Data"); } }
         public int Port { get; private set; }
+        /// <summary>Where the search plug-in looks for the event server (nothing listens unless a test starts one)</summary>
+        public int EdsPort { get; private set; }
         private Process process;
 
         public ServerFixture() : this("out")
@@ -34,6 +36,9 @@ namespace Melnotro.Tests
             string ini = Path.Combine(HostPath, "LocalVault.ini");
             string text = Regex.Replace(File.ReadAllText(ini), "(?m)^DatabaseFile=.*$", "DatabaseFile=" + Path.Combine(DataPath, "LocalVault.fdb"));
             File.WriteAllText(ini, text.Replace("127.0.0.1:8085", "127.0.0.1:" + Port).Replace("localhost:8085", "localhost:" + Port));
+            EdsPort = FreePort();
+            string web = Path.Combine(HostPath, "web.config");
+            File.WriteAllText(web, File.ReadAllText(web).Replace("localhost:8087", "localhost:" + EdsPort));
             Directory.CreateDirectory(DataPath);
             Start();
         }
@@ -71,7 +76,7 @@ namespace Melnotro.Tests
             Start();
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Stop();
             try { Directory.Delete(Root, true); } catch { }

@@ -61,7 +61,7 @@ namespace SearchEngine
 
         private static Lucene.Net.Documents.FieldType NumericFieldType(NumericType type, int precisionStep, SchemaField field)
         {
-            return new Lucene.Net.Documents.FieldType { IsStored = field.Store == FieldStore.Store, IsIndexed = field.Index != FieldIndex.NoIndex, IsTokenized = true,
+            return new Lucene.Net.Documents.FieldType { IsStored = field.Store == FieldStore.Store, IsIndexed = LuceneIndexToBool[(int)field.Index], IsTokenized = true,
                 OmitNorms = true, IndexOptions = IndexOptions.DOCS_ONLY, NumericType = type, NumericPrecisionStep = precisionStep };
         }
 
