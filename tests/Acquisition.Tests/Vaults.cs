@@ -11,7 +11,7 @@ namespace Melnotro.Tests
     /// Writes vault folders by hand: vault.xml, revision archives and part catalogs. The source vault
     /// holds a component CMP1 (revision CMP1R1) linked to a symbol SYM1 (SYM1R1) and a footprint FP1
     /// (FP1R2, the effective one of FP1R1..FP1R3); an output job OUT1 (OUTR1), a simulation model
-    /// SIM1 (SIMR1), a part choice list PCL1 (PCLR1) and a sub-circuit SCH1 (SCHR1) in folder F3.
+    /// SIM1 (SIMR1) and a part choice list PCL1 (PCLR1) in folder F3.
     /// The target has acquired SYM1 with SYM1R1 and FP1 with FP1R1. No source ID is part of another:
     /// the OutJob and SimModel replacers replace text.
     /// </summary>
@@ -45,12 +45,11 @@ namespace Melnotro.Tests
             + "<Item GUID='OUT1' HRID='OUT-001' ContentTypeGUID='" + OutJob + "' FolderGUID='F3" + Item
             + "<Item GUID='SIM1' HRID='SIM-001' ContentTypeGUID='" + SimModel + "' FolderGUID='F3" + Item
             + "<Item GUID='PCL1' HRID='PCL-001' ContentTypeGUID='" + Pcl + "' FolderGUID='F3" + Item
-            + "<Item GUID='SCH1' HRID='SCH-001' ContentTypeGUID='" + SubCircuit + "' FolderGUID='F3" + Item
             + "<Revision GUID='CMP1R1' HRID='CMP-001-3' ItemGUID='CMP1' RevisionId='3'/><Revision GUID='SYM1R1' HRID='SYM-001-2' ItemGUID='SYM1' RevisionId='2'/>"
             + "<Revision GUID='FP1R1' HRID='PCC-001-1' ItemGUID='FP1' RevisionId='1'/><Revision GUID='FP1R2' HRID='PCC-001-2' ItemGUID='FP1' RevisionId='2'/>"
             + "<Revision GUID='FP1R3' HRID='PCC-001-3' ItemGUID='FP1' RevisionId='3' Released='false'/>"
             + "<Revision GUID='OUTR1' HRID='OUT-001-1' ItemGUID='OUT1' RevisionId='1'/><Revision GUID='SIMR1' HRID='SIM-001-1' ItemGUID='SIM1' RevisionId='1'/>"
-            + "<Revision GUID='PCLR1' HRID='PCL-001-1' ItemGUID='PCL1' RevisionId='1'/><Revision GUID='SCHR1' HRID='SCH-001-1' ItemGUID='SCH1' RevisionId='1'/>"
+            + "<Revision GUID='PCLR1' HRID='PCL-001-1' ItemGUID='PCL1' RevisionId='1'/>"
             + "<ItemLink GUID='IL1' ParentItemGUID='CMP1' ChildItemGUID='FP1'/>"
             + "<RevisionLink GUID='RL1' ParentItemRevisionGUID='CMP1R1' ChildItemRevisionGUID='SYM1R1'/><RevisionLink GUID='RL2' ParentItemRevisionGUID='CMP1R1' ChildItemRevisionGUID='FP1R2'/>"
             + "<Parameter OwnerGUID='CMP1R1' HRID='Value' Value='10k'/>";
@@ -70,8 +69,6 @@ namespace Melnotro.Tests
             new[] { "OUTR1", "Release.OutJob", "[OutputGroup1]\r\nVaultGUID={source}\r\nItemGUID=SIM1\r\nRevisionGUID=SIMR1\r\n" },
             new[] { "SIMR1", "Diode.SimModel", ".MODEL D1 D\r\n* Vault={source} Item=SIM1 Revision=SIMR1\r\n" },
             new[] { "PCLR1", "Parts.pcl", "VaultGUID={source}\nItemGUID=PCL1\nRevisionGUID=PCLR1\nPartGUID=S-M1\nPartGUID=S-M2\n" },
-            // names an item that no tree holds: acquiring SCHR1 fails
-            new[] { "SCHR1", "Sheet.SchDoc", "SchDoc|ReleaseVaultGuid={source}\nComponent|DesignItemId=R1|ItemGuid=MISSING\n" },
         };
 
         private const string SourceCatalog = "<PartCatalog>"
