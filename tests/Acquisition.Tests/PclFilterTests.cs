@@ -12,12 +12,12 @@ namespace Melnotro.Tests
     /// The PCL filter of A3, called as the tree executor calls it: one revision's data folder, the
     /// source-to-target GUID dictionary, the two vaults (ExecuteTreeTests runs it through the service).
     /// </summary>
-    public class FilterTests : IDisposable
+    public class PclFilterTests : IDisposable
     {
         const string SourceVault = "5A1C0D2E-0000-4000-8000-000000000001", TargetVault = "7B2D1E3F-0000-4000-8000-000000000002";
         readonly string root = Path.Combine(Path.GetTempPath(), "melnotro-filters-" + Guid.NewGuid().ToString("N"));
 
-        public FilterTests()
+        public PclFilterTests()
         {
             Directory.CreateDirectory(Path.Combine(root, "data"));
         }
