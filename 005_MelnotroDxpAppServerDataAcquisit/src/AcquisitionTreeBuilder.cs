@@ -129,7 +129,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
                 }
             }
 		}
-		private void GenerateRevisionNames(AcquisitionTree tree) {
+		public void GenerateRevisionNames(AcquisitionTree tree) {
 			foreach (var node in tree.Recursive()) {
 				// Only revisions that are not yet acquired get a new ID, and each one must sit
 				// directly under an item node. It takes its naming scheme from the parent's target

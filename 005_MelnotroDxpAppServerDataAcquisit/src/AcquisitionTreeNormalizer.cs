@@ -60,6 +60,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
                             node.DetachFromParent();
                             AttachRevisionToItemInNormalizedList(node);
                         }
+                        else if (!sourceNodes.ContainsKey(node.Parent.SourceGuid)) RegisterInSourceNodes(node);
                         break;
                     }
             }

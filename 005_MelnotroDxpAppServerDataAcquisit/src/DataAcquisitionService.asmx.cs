@@ -71,6 +71,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
             nTree = (AcquisitionTree)fTree.Clone();
 
             normalizer.Normalize(nTree);
+            builder.GenerateRevisionNames(nTree);
 
             DownloadRevisionIntoCacheForNextStep(nTree);
 

@@ -1,9 +1,10 @@
 /*
  * Stand-in for the Vault server behind the maker's Vault SDK, which cannot be had. A vault is a
- * folder (named by a file URL or a path) holding vault.xml and the revision archives
- * <revision GUID>.zip. vault.xml is a <Vault GUID HRID PartCatalogUrl> element whose children are
- * rows, one element per row, named by table, columns as attributes (see Tables). Filters are
- * evaluated over those rows by System.Data.DataTable.Select, the ORDER BY part as its sort.
+ * folder (named by a file URL or a path, relative to the application's folder) holding vault.xml
+ * and the revision archives <revision GUID>.zip. vault.xml is a <Vault GUID HRID PartCatalogUrl>
+ * element whose children are rows, one element per row, named by table, columns as attributes
+ * (see Tables). Filters are evaluated over those rows by System.Data.DataTable.Select, the ORDER BY
+ * part as its sort. App_Data/ holds the empty target vault of a fresh start, laid out in Host.
  */
 using System;
 using System.Collections.Generic;
@@ -43,7 +44,7 @@ namespace Melnotro.Sdk.DxpAppServer
 
         public FolderVault(string url, string session)
         {
-            folder = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(url);
+            folder = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url));
             SessionID = session;
             XElement root = XDocument.Load(Path.Combine(folder, DataFileName)).Root;
             Guid = (string)root.Attribute("GUID");

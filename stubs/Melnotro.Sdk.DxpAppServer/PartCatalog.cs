@@ -1,6 +1,7 @@
 // Stand-in for the part catalog client of the maker's Vault SDK, which cannot be had. A catalog is
-// the folder named by its URL (a file URL or a path) holding Catalog.xml: manufacturer items
-// (<MItem>) with their supplier items (<SItem>) and price breaks (<PriceBreak>), see the README.
+// the folder named by its URL (a file URL or a path, relative to the application's folder) holding
+// Catalog.xml: manufacturer items (<MItem>) with their supplier items (<SItem>) and price breaks
+// (<PriceBreak>), see the README.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +18,7 @@ namespace Melnotro.Sdk.DxpAppServer.PartCatalog
 
         public PartCatalogClient(string url, string sessionId)
         {
-            string folder = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(url);
+            string folder = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url));
             fileName = Path.Combine(folder, "Catalog.xml");
         }
 

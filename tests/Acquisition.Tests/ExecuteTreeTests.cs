@@ -50,7 +50,8 @@ namespace Melnotro.Tests
                 vault.Elements("Folder").Where(f => !vault.Elements("Folder").Any(c => A(c, "ParentFolderGUID") == A(f, "GUID"))).Select(f => folder(A(f, "GUID"))));
             Assert.Equal(new[] { "CMP-001 Components", "OUT-001 OutputJob", "SIM-001 Simulation", "PCL-001 PCL" },
                 vault.Elements("Item").Skip(2).Select(i => A(i, "HRID") + " " + A(row("Folder", A(i, "FolderGUID")), "HRID")));
-            Assert.Equal(new[] { "PCC-001 2 Release FP1R2.txt", "CMP-001 3 Release -", "OUT-001 1 Release Release.OutJob", "SIM-001 1 Release Diode.SimModel", "PCL-001 1 Release Parts.pcl" },
+            // revision IDs from the target's scheme: a new item's first, the one after an acquired item's effective 7
+            Assert.Equal(new[] { "PCC-001 8 Release FP1R2.txt", "CMP-001 1 Release -", "OUT-001 1 Release Release.OutJob", "SIM-001 1 Release Diode.SimModel", "PCL-001 1 Release Parts.pcl" },
                 vault.Elements("Revision").Skip(2).Select(r => A(row("Item", A(r, "ItemGUID")), "HRID") + " " + A(r, "RevisionId") + (A(r, "Released") == "true" ? " Release " : " - ") + files(A(r, "GUID"))));
             Assert.Equal(new[] { T("CMP1"), "T-FP1", Vaults.TargetGuid, Vaults.TargetGuid }, new[] { "ParentItemGUID", "ChildItemGUID", "ParentVaultGUID", "ChildVaultGUID" }.Select(c => A(vault.Elements("ItemLink").Single(), c)));
             Assert.Equal(new[] { T("CMP1R1") + ">T-SYM1R1", T("CMP1R1") + ">" + T("FP1R2") },
@@ -77,6 +78,16 @@ namespace Melnotro.Tests
                 "Item CMP1 Acquired", ".ItemLink IL1 Acquired", ".Revision CMP1R1 Acquired", "..RevisionLink RL1 New", "..RevisionLink RL2 New",
                 "Item OUT1 Acquired", ".Revision OUTR1 Acquired", "Item SIM1 Acquired", ".Revision SIMR1 Acquired", "Item PCL1 Acquired", ".Revision PCLR1 Acquired" },
                 ServiceTests.Outline(ServiceTests.GetAcuisitionData(server, roots).Descendants(ServiceTests.M + "normalizedTree").Single()));
+        }
+
+        [Fact]
+        public void ARevisionReachedTwiceIsAcquiredOnce()
+        {
+            // SIM1 links OUT1, so OUTR1 sits under its item before it comes again as a root
+            string source = Path.Combine(server.DataPath, "Source", "vault.xml");
+            File.WriteAllText(source, File.ReadAllText(source).Replace("</Vault>", "<ItemLink GUID='IL2' ParentItemGUID='SIM1' ChildItemGUID='OUT1'/></Vault>"));
+            Assert.Null(Soap.FaultDetail(ServiceTests.ExecuteTree(server, "SIMR1", "OUTR1")));
+            Assert.Single(XElement.Load(Path.Combine(target, "vault.xml")).Elements("AcquisitionPointer"), p => A(p, "SourceGUID") == "OUTR1");
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Melnotro.Tests
 {
     /// <summary>
-    /// The PCL filter of A3, called as the tree executor calls it: one revision's data folder, the
+    /// The PCL filter, called as the tree executor calls it: one revision's data folder, the
     /// source-to-target GUID dictionary, the two vaults (ExecuteTreeTests runs it through the service).
     /// </summary>
     public class PclFilterTests : IDisposable

@@ -82,7 +82,6 @@ namespace Melnotro.Tests
         [Fact]
         public void EventsKeepTheIndexUpToDate()
         {
-            // S10
             Assert.StartsWith("SearchIndexQueue.Queue: <channel>SearchIndex</channle>", SearchTests.Result(SearchTests.Call(server, "ReloadPlugins", ""), "ReloadPluginsResult"));
             SearchTests.Call(server, "AddIndex", "<indexName>events</indexName><schema><Fields>" + SearchTests.Field("Id", index: "IndexNoAnalyze", key: true) + SearchTests.Field("Title") + "</Fields></schema>");
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e1\",\"Title\":\"green relay\"}}");

@@ -94,7 +94,7 @@ namespace Melnotro.Tests
         [Fact]
         public void IndexLifecycle()
         {
-            // S1, S8: created once, found again after closing with its saved schema, deleted once
+            // created once, found again after closing with its saved schema, deleted once
             CreateParts("life");
             Assert.Equal("true", Result(Call("IndexExists", "<indexName>life</indexName>"), "IndexExistsResult"));
             Assert.Equal("false", Result(Call("AddIndex", "<indexName>life</indexName><schema><Fields>" + Field("Id", key: true) + "</Fields></schema>"), "AddIndexResult"));
@@ -116,7 +116,7 @@ namespace Melnotro.Tests
             "ArgumentException", "Numeric fields cannot be vectored. Error in field 'N'")]
         public void InvalidSchemaIsAFault(string fields, string exceptionClass, string message)
         {
-            // C1: the fault's detail names the exception's class and message and carries its stack
+            // the fault's detail names the exception's class and message and carries its stack
             XElement detail = Soap.FaultDetail(Call("AddIndex", "<indexName>bad</indexName><schema><Fields>" + fields + "</Fields></schema>"));
             Assert.Equal(exceptionClass, (string)detail.Element("ExceptionClass"));
             Assert.Equal(message, (string)detail.Element("ExceptionMessage"));
@@ -134,7 +134,6 @@ namespace Melnotro.Tests
         [Fact]
         public void LaterDocumentWithSameKeyReplacesEarlier()
         {
-            // S2, S7
             CreateParts("replace");
             Call("AddDocument", "<indexName>replace</indexName>" + Doc("document", "Id", "p3", "Title", "green resistor", "Qty", "1", "Price", "1"));
             Assert.Equal("p1", Values(Query("replace", "red", ""), "Id"));
@@ -146,7 +145,7 @@ namespace Melnotro.Tests
         [Fact]
         public void QueryFiltersByEachFieldType()
         {
-            // S3: int, double and text filters, comma lists, several filters together
+            // int, double and text filters, comma lists, several filters together
             CreateParts("filters");
             Assert.Equal("p3,p1", Values(Query("filters", "red", Filters("Qty", "5,9")), "Id"));
             Assert.Equal("p2", Values(Query("filters", "capacitor", Filters("Qty", "7")), "Id"));
@@ -185,7 +184,7 @@ namespace Melnotro.Tests
         [Fact]
         public void QueryExCountsFacetsAndFolders()
         {
-            // S4: facet counts when GroupAware, several values of one filter OR-ed, folder counts when CatOnly
+            // facet counts when GroupAware, several values of one filter OR-ed, folder counts when CatOnly
             CreateParts("facets");
             XDocument all = QueryEx("facets", "red", "<GroupAware>true</GroupAware>");
             Assert.Equal("p1,p3", Values(all, "Id"));
@@ -216,7 +215,7 @@ namespace Melnotro.Tests
         [Fact]
         public void FetchAllParametersListsFacetsKeptAcrossClose()
         {
-            // S5: a facet field first met in a document joins the saved schema
+            // a facet field first met in a document joins the saved schema
             CreateParts("params");
             Call("AddDocument", "<indexName>params</indexName>" + Doc("document", "Id", "p9", "PkgDD420E8DDD8B445E911A0601BB2B6D53", "0603"));
             Call("CloseIndex", "<indexName>params</indexName>");
@@ -227,7 +226,7 @@ namespace Melnotro.Tests
         [Fact]
         public void QueryDbgRunsFromPlainArguments()
         {
-            // S6: a Forum index is searched in its text field with facets
+            // a Forum index is searched in its text field with facets
             CreateParts("Forum1");
             XDocument answer = Call("QueryDBG", "<query>red</query><indexName>Forum1</indexName><offset>1</offset><pageSize>1</pageSize><queryfilter /><catOnly>false</catOnly><noFacetRecalc>false</noFacetRecalc>");
             Assert.Equal("p3", Values(answer, "Id"));
@@ -238,7 +237,6 @@ namespace Melnotro.Tests
         [Fact]
         public void FlushCacheReportsMemory()
         {
-            // S9
             CreateParts("flush");
             Assert.Matches(@"^Before: \d+ / After: \d+$", Result(Call("FlushCache", "<indexName>flush</indexName>"), "FlushCacheResult"));
         }
