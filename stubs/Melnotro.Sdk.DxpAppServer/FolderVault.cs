@@ -44,7 +44,7 @@ namespace Melnotro.Sdk.DxpAppServer
 
         public FolderVault(string url, string session)
         {
-            folder = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url));
+            folder = FolderOf(url);
             SessionID = session;
             XElement root = XDocument.Load(Path.Combine(folder, DataFileName)).Root;
             Guid = (string)root.Attribute("GUID");
@@ -63,6 +63,12 @@ namespace Melnotro.Sdk.DxpAppServer
                     r[a.Name.LocalName] = a.Value;
                 table.Rows.Add(r);
             }
+        }
+
+        /// <summary>The folder a vault or part catalog URL names: a file URL, or a path relative to the application's folder.</summary>
+        internal static string FolderOf(string url)
+        {
+            return url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url));
         }
 
         public string Guid { get; private set; }

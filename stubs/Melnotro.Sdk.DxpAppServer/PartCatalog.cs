@@ -18,8 +18,7 @@ namespace Melnotro.Sdk.DxpAppServer.PartCatalog
 
         public PartCatalogClient(string url, string sessionId)
         {
-            string folder = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url));
-            fileName = Path.Combine(folder, "Catalog.xml");
+            fileName = Path.Combine(FolderVault.FolderOf(url), "Catalog.xml");
         }
 
         /// <summary>
