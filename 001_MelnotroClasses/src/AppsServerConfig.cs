@@ -164,15 +164,18 @@ namespace Melnotro.Classes
 
             accessControlType = configData["AccessControl"]["AccessControlType"];
 
-            navigation = new Dictionary<string,string>();
+            // filled before they replace the fields, so a reader never sees a half-filled one
+            Dictionary<string, string> navigation = new Dictionary<string,string>();
             if (configData[navigationSection] != null)
                 foreach (KeyData keyData in configData[navigationSection])
                     navigation.Add(keyData.KeyName, keyData.Value);
+            this.navigation = navigation;
 
-            products = new Dictionary<string, string>();
+            Dictionary<string, string> products = new Dictionary<string, string>();
             if (configData[productsSection] != null)
                 foreach (KeyData keyData in configData[productsSection])
                     products.Add(keyData.KeyName, keyData.Value);
+            this.products = products;
 
 
 

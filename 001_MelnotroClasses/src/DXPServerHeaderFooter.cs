@@ -36,7 +36,7 @@ namespace Melnotro.Classes
             // and a sign-in link; both links point to the Account controller.
             if (HttpContext.Current.User.Identity.IsAuthenticated)
             {
-                signInSignOutText = HttpContext.Current.User.Identity.Name + " | " + html.ActionLink("Sign Out","LogOut","Account").ToHtmlString();
+                signInSignOutText = HttpUtility.HtmlEncode(HttpContext.Current.User.Identity.Name) + " | " + html.ActionLink("Sign Out","LogOut","Account").ToHtmlString();
             }
             else
             {
@@ -79,7 +79,7 @@ namespace Melnotro.Classes
         public static MvcHtmlString Footer(this HtmlHelper html)
         {
             // Requests whose upper-cased user agent contains this marker get an empty footer.
-            if (System.Web.HttpContext.Current.Request.UserAgent.ToUpper().Contains("MELNOTRO DESIGNER"))
+            if ((System.Web.HttpContext.Current.Request.UserAgent ?? string.Empty).ToUpper().Contains("MELNOTRO DESIGNER"))
             {
                 return new MvcHtmlString( string.Empty );
             }
@@ -103,7 +103,7 @@ namespace Melnotro.Classes
         [ObsoleteAttribute("You can used extension method @Html.Header() and action ResourcesCommonController.GetResource for access to embedded resources (images, css and js files)")]
         public static MvcHtmlString Navigation(this HtmlHelper html)
         {
-            if (System.Web.HttpContext.Current.Request.UserAgent.ToUpper().Contains("MELNOTRO DESIGNER"))
+            if ((System.Web.HttpContext.Current.Request.UserAgent ?? string.Empty).ToUpper().Contains("MELNOTRO DESIGNER"))
             {
                 return new MvcHtmlString( "" );
             }

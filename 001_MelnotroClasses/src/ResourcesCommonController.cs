@@ -49,7 +49,7 @@ namespace Melnotro.Classes
                 {
                      // The bytes go straight to the response stream, and Content(null,
                      // contentType) then only sets the content type; an unknown name gives a null
-                     // stream, so CopyTo throws and the catch returns null.
+                     // stream, so CopyTo throws and the catch answers 404.
                      resource.CopyTo(Response.OutputStream);
                 }
                 
@@ -57,7 +57,7 @@ namespace Melnotro.Classes
             }
             catch
             {
-                return null; // exception!!!
+                return HttpNotFound(); // exception!!!
             }
         }
 

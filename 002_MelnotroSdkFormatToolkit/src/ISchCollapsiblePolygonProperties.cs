@@ -94,6 +94,7 @@ namespace Melnotro.Sdk.FormatToolkit
         bool GetTransparent();
         void SetIsSolid([InAttribute] bool argValue);
         void SetLineWidth([InAttribute] Byte argValue);
+        void SetTransparent([InAttribute] bool argValue);
         [PreserveSig]
         bool GetCollapsed();
         void SetCollapsed([InAttribute] bool argValue);

@@ -12,10 +12,13 @@ namespace Melnotro.Sdk.FormatToolkit
        {
              UInt16 GetGeneralField( );
              UInt16 GetGeneralField2( );
+             [PreserveSig]
              bool GetIgnoreOnLoad( );
              Int32 GetIndexAtDeletion( );
              Int32 GetIndexInSheetForSave( );
+             [PreserveSig]
              bool GetIsAccessible( );
+             [PreserveSig]
              bool GetIsEditable( );
              Int32 GetLongGeneralField( );
              Int32 GetLongGeneralField2( );
@@ -23,6 +26,7 @@ namespace Melnotro.Sdk.FormatToolkit
              byte GetObjectID( );
              Int32 GetObjectsCount( );
              Int32 GetOwnerIndexForSave( );
+             [PreserveSig]
              bool GetOwnerIndexForSaveAdditionalList( );
              void SetGeneralField(UInt16 argValue);
              void SetGeneralField2(UInt16 argValue);
@@ -38,21 +42,30 @@ namespace Melnotro.Sdk.FormatToolkit
              void SetOwnerIndexForSaveAdditionalList(bool argValue);
              Int32 GetAreaColor( );
              Int32 GetColor( );
+             [PreserveSig]
              bool GetCompilationMasked( );
+             [PreserveSig]
              bool GetDimmed( );
+             [PreserveSig]
              bool GetDisabled( );
+             [PreserveSig]
              bool GetDisplayError( );
+             [PreserveSig]
              bool GetEnableAddToHotSpots( );
+             [PreserveSig]
              bool GetEnableDraw( );
              Int32 GetErrorColor( );
              byte GetErrorKind( );
              string GetErrorString( );
+             [PreserveSig]
              bool GetGraphicallyLocked( );
              string GetLiveHighlightValue( );
              byte GetOwnerPartDisplayMode( );
              Int32 GetOwnerPartId( );
+             [PreserveSig]
              bool GetSelection( );
              byte GetSelectionMemoryFlags( );
+             [PreserveSig]
              bool GetThickened( );
              Int32 GetUnionIndex( );
              void SetAreaColor(Int32 argValue);

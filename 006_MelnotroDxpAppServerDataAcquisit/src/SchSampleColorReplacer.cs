@@ -125,6 +125,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
             for (int i = 0; i < groupFilterParams.Count; i++)
             {
+                fillType = 0; oldColor = -1; newColor = -1; // each group from its own values only
                 ProcessParams(groupFilterParams[i], ref fillType, ref oldColor, ref newColor);
 
                 if (newColor != -1)
@@ -141,6 +142,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
             for (int i = 0; i < groupFilterParams.Count; i++)
             {
+                fillType = 0; oldColor = -1; newColor = -1; // each group from its own values only
                 ProcessParams(groupFilterParams[i], ref fillType, ref oldColor, ref newColor);
                 if (newColor != -1)
                     ChangePrimitivesColors(compPrimitive, ref fillType, ref oldColor, ref newColor);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using Melnotro.Sdk.FormatToolkit;
 using Melnotro.Sdk.DxpAppServer;
 
@@ -21,19 +22,25 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
             if (extention.ToUpper() == FileExtention.ToUpper())
             {
-                // read
-                var theFile = new StreamReader(filename);
-                var content = theFile.ReadToEnd();
-                theFile.Close();
+                // read: a byte order mark names the encoding, else each byte is read as one
+                // character (Latin-1), so bytes in any other encoding are written back unchanged
+                string content;
+                Encoding encoding;
+                using (var theFile = new StreamReader(filename, Encoding.GetEncoding("iso-8859-1"), true))
+                {
+                    content = theFile.ReadToEnd();
+                    encoding = theFile.CurrentEncoding;
+                }
                 // replace
                 foreach (var kvp in configuration.Dictionary )
                 {
                     content = content.Replace(kvp.Key, kvp.Value);
                 }
                 // write
-                var storeFile = new StreamWriter(filename);
-                storeFile.Write(content);
-                storeFile.Close();
+                using (var storeFile = new StreamWriter(filename, false, encoding))
+                {
+                    storeFile.Write(content);
+                }
             }
         }
     }

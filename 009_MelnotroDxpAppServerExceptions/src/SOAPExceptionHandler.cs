@@ -109,18 +109,15 @@ namespace Melnotro.DxpAppServer.Exceptions
                 nodeFault.AppendChild(nodeFaultdetail);
             }
 
-            // make new nodes
+            // make new nodes; the stack trace stays in the log above and is not sent to the client
             XmlElement nodeExceptionClass = doc.CreateElement("ExceptionClass");
             XmlElement nodeExceptionMessage = doc.CreateElement("ExceptionMessage");
-            XmlElement nodeExceptionStack = doc.CreateElement("ExceptionStack");
             nodeExceptionMessage.InnerText = ex.Message;
-            nodeExceptionStack.InnerText = ex.StackTrace;
             nodeExceptionClass.InnerText = ex.GetType().Name;
 
             // append new nodes to detail-node
             nodeFaultdetail.AppendChild(nodeExceptionClass);
             nodeFaultdetail.AppendChild(nodeExceptionMessage);
-            nodeFaultdetail.AppendChild(nodeExceptionStack);
 
             // write response soap in _new_ stream
             newStream = new MemoryStream();

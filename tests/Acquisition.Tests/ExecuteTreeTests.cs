@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using Xunit;
 
@@ -59,11 +60,11 @@ namespace Melnotro.Tests
             Assert.Equal(new[] { "1 FP1R2", "0 CMP1", "2 IL1", "1 CMP1R1", "0 OUT1", "1 OUTR1", "0 SIM1", "1 SIMR1", "0 PCL1", "1 PCLR1" },
                 vault.Elements("AcquisitionPointer").Skip(4).Select(p => A(p, "ObjectType") + " " + A(p, "SourceGUID")));
 
-            // the OutJob and SimModel files name the target's GUIDs, the .pcl file the target catalog's parts
+            // the OutJob and SimModel files name the target's GUIDs and keep their other bytes, the .pcl file the target catalog's parts
             Func<string, string> text = revision =>
             {
                 using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(target, T(revision) + ".zip")))
-                using (StreamReader r = new StreamReader(zip.Entries.Single().Open()))
+                using (StreamReader r = new StreamReader(zip.Entries.Single().Open(), Encoding.GetEncoding("iso-8859-1")))
                     return r.ReadToEnd().Replace("\r\n", "\n");
             };
             foreach (string[] archive in Vaults.Archives.Where(a => a[0] == "OUTR1" || a[0] == "SIMR1"))

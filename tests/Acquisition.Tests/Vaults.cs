@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
@@ -61,13 +62,13 @@ namespace Melnotro.Tests
             + "<AcquisitionPointer GUID='T-SYM1' ObjectType='0' SourceVault='{source}' SourceGUID='SYM1'/><AcquisitionPointer GUID='T-SYM1R1' ObjectType='1' SourceVault='{source}' SourceGUID='SYM1R1'/>"
             + "<AcquisitionPointer GUID='T-FP1' ObjectType='0' SourceVault='{source}' SourceGUID='FP1'/><AcquisitionPointer GUID='T-FP1R1' ObjectType='1' SourceVault='{source}' SourceGUID='FP1R1'/>";
 
-        /// <summary>The archives of the non-component revisions: revision, file, content ({source}: the source vault GUID).</summary>
+        /// <summary>The archives of the non-component revisions: revision, file, content ({source}: the source vault GUID), written in Latin-1.</summary>
         public static readonly string[][] Archives =
         {
             new[] { "SYM1R1", "SYM1R1.txt", "SYM1R1" },
             new[] { "FP1R2", "FP1R2.txt", "FP1R2" },
             new[] { "OUTR1", "Release.OutJob", "[OutputGroup1]\r\nVaultGUID={source}\r\nItemGUID=SIM1\r\nRevisionGUID=SIMR1\r\n" },
-            new[] { "SIMR1", "Diode.SimModel", ".MODEL D1 D\r\n* Vault={source} Item=SIM1 Revision=SIMR1\r\n" },
+            new[] { "SIMR1", "Diode.SimModel", ".MODEL D1 D\r\n* 25\u00B0C Vault={source} Item=SIM1 Revision=SIMR1\r\n" },
             new[] { "PCLR1", "Parts.pcl", "VaultGUID={source}\nItemGUID=PCL1\nRevisionGUID=PCLR1\nPartGUID=S-M1\nPartGUID=S-M2\n" },
         };
 
@@ -100,7 +101,7 @@ namespace Melnotro.Tests
             {
                 File.Delete(Path.Combine(source, archive[0] + ".zip"));
                 using (ZipArchive zip = ZipFile.Open(Path.Combine(source, archive[0] + ".zip"), ZipArchiveMode.Create))
-                using (StreamWriter w = new StreamWriter(zip.CreateEntry(archive[1]).Open()))
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry(archive[1]).Open(), Encoding.GetEncoding("iso-8859-1")))
                     w.Write(archive[2].Replace("{source}", sourceGuid));
             }
             foreach (string catalog in new[] { "SourceCatalog", "TargetCatalog" })

@@ -60,6 +60,8 @@ namespace Melnotro.Tests
             string page = Get("Account/Login?user=ann", Browser, out type);
 
             Assert.Contains("<div id=\"logOut\">ann | <a href=\"/Account/LogOut\">Sign Out</a></div>", page);
+            // the name is shown as text, never as markup
+            Assert.Contains("<div id=\"logOut\">R&amp;D | <a href=\"/Account/LogOut\">", Get("Account/Login?user=R%26D", Browser, out type));
         }
 
         [Fact]
@@ -84,10 +86,11 @@ namespace Melnotro.Tests
         }
 
         [Fact]
-        public void UnknownOrUnsupportedNameGivesNothing()
+        public void UnknownNameIsNotFoundAndUnsupportedNameGivesNothing()
         {
             string type;
-            Assert.Equal("", Get("ResourcesCommon/GetResource?file=NoSuch.css", Browser, out type));
+            WebException missing = Assert.Throws<WebException>(() => Get("ResourcesCommon/GetResource?file=NoSuch.css", Browser, out type));
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
             Assert.Equal("", Get("ResourcesCommon/GetResource?file=DXPServerHeader.txt", Browser, out type));
         }
     }

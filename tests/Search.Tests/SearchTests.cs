@@ -116,11 +116,11 @@ namespace Melnotro.Tests
             "ArgumentException", "Numeric fields cannot be vectored. Error in field 'N'")]
         public void InvalidSchemaIsAFault(string fields, string exceptionClass, string message)
         {
-            // the fault's detail names the exception's class and message and carries its stack
+            // the fault's detail names the exception's class and message; its stack stays in the server's log
             XElement detail = Soap.FaultDetail(Call("AddIndex", "<indexName>bad</indexName><schema><Fields>" + fields + "</Fields></schema>"));
             Assert.Equal(exceptionClass, (string)detail.Element("ExceptionClass"));
             Assert.Equal(message, (string)detail.Element("ExceptionMessage"));
-            Assert.Contains("SearchEngine.Index.ValidateSchema", (string)detail.Element("ExceptionStack"));
+            Assert.Null(detail.Element("ExceptionStack"));
             Assert.Equal("false", Result(Call("IndexExists", "<indexName>bad</indexName>"), "IndexExistsResult"));
         }
 
