@@ -145,13 +145,12 @@ namespace Eds
                     Listener reader = FindListener(Value(call, "ListenerName"));
                     int count = int.Parse(Value(call, "MessageCount"));
                     int number = listeners.IndexOf(reader);
-                    // Queue reads the content back with InnerXml: JSON escapes keep <, > and & out of it.
                     return new object[] { new XElement(Tempuri + "Messages",
                         events.Where(x => reader.Channels.Contains(x.Channel) && !reader.Acknowledged.Contains(x.Id)).Take(count)
                         .Select(x => new XElement(Tempuri + "item",
                             new XElement(Tempuri + "id", number + "." + x.Id),
                             new XElement(Tempuri + "channel", x.Channel),
-                            new XElement(Tempuri + "content", x.Content.Replace("&", "\\u0026").Replace("<", "\\u003c").Replace(">", "\\u003e"))))) };
+                            new XElement(Tempuri + "content", x.Content)))) };
 
                 case "ProcessEvents":
                     // Every id is checked before any is acknowledged.

@@ -65,10 +65,10 @@ namespace Melnotro.Tests
             Eds("SendEvent", "<ChannelName>SearchIndex</ChannelName><Content>" + SecurityElement.Escape(json) + "</Content>");
         }
 
-        private string Found(string query)
+        private string Found(string query, string field = "Id")
         {
             return SearchTests.Values(SearchTests.Call(server, "Query", "<indexName>events</indexName><request><Query>" + query
-                + "</Query><FieldsToSearchIn><string>Title</string></FieldsToSearchIn><PageSize>10</PageSize></request>"), "Id");
+                + "</Query><FieldsToSearchIn><string>Title</string></FieldsToSearchIn><PageSize>10</PageSize></request>"), field);
         }
 
         /// <summary>Waits up to 20 s (ten timer periods) for the plug-in to apply the events</summary>
@@ -82,11 +82,12 @@ namespace Melnotro.Tests
         [Fact]
         public void EventsKeepTheIndexUpToDate()
         {
-            Assert.StartsWith("SearchIndexQueue.Queue: <channel>SearchIndex</channle>", SearchTests.Result(SearchTests.Call(server, "ReloadPlugins", ""), "ReloadPluginsResult"));
+            Assert.StartsWith("SearchIndexQueue.Queue: <channel>SearchIndex</channel>", SearchTests.Result(SearchTests.Call(server, "ReloadPlugins", ""), "ReloadPluginsResult"));
             SearchTests.Call(server, "AddIndex", "<indexName>events</indexName><schema><Fields>" + SearchTests.Field("Id", index: "IndexNoAnalyze", key: true) + SearchTests.Field("Title") + "</Fields></schema>");
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e1\",\"Title\":\"green relay\"}}");
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e2\",\"Title\":\"green fuse & more\"}}");
             WaitFor("e1,e2", () => string.Join(",", Found("green").Split(',').OrderBy(x => x)));
+            Assert.Equal("green fuse & more", Found("fuse", "Title"));
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"CloseIndex\",\"SearchIndexName\":\"events\"}");
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"DeleteDocument\",\"SearchIndexName\":\"events\",\"KeyField\":\"e1\"}");
             WaitFor("e2", () => Found("green"));
@@ -100,6 +101,10 @@ namespace Melnotro.Tests
 
             Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"DeleteIndex\",\"SearchIndexName\":\"events\"}");
             WaitFor("false", () => SearchTests.Result(SearchTests.Call(server, "IndexExists", "<indexName>events</indexName>"), "IndexExistsResult"));
+
+            // an event that cannot be applied is logged with its content
+            Send("{\"ObjectType\":\"IndexDocument\",\"MethodName\":\"AddDocument\",\"SearchIndexName\":\"events\",\"SearchFields\":{\"Id\":\"e3\"}}");
+            WaitFor("True", () => File.ReadAllText(Path.Combine(server.HostPath, "App_Data/Logs/SearchService.log")).Contains("{\"Id\":\"e3\"}").ToString());
         }
     }
 

@@ -114,7 +114,7 @@ namespace SearchIndexQueue
                 switch (e.Name.ToLower())
                 {
                     case "content":
-                        docbody = e.InnerXml;
+                        docbody = e.InnerText;
                         break;
                     case "id":
                         eventID = e.InnerXml;
@@ -131,8 +131,9 @@ namespace SearchIndexQueue
                 {
                     DeliverDocument(docbody);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    FManager.LogMessage(string.Format("Event {0} not delivered: {1} {2}", eventID, ex.Message, docbody));
                 }
                 if (eventID != "")
                     NotifyEvent(eventID);
@@ -282,7 +283,7 @@ namespace SearchIndexQueue
         }
         public string InfoString()
         {
-            string info = "<channel>{0}</channle> <PCName>{1}</PCName> " +
+            string info = "<channel>{0}</channel> <PCName>{1}</PCName> " +
                 "<Listener>{2}</Listener> <AppID>{3}</AppID> <EDS>{4}</EDS>";
             return string.Format(info, channelName, PCName, listenerName, XAppId, EDSURL);
         }
