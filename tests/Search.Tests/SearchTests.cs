@@ -140,6 +140,9 @@ namespace Melnotro.Tests
             Assert.Equal("p3", Values(Query("replace", "green", ""), "Id"));
             Call("RemoveDocument", "<indexName>replace</indexName><keyFieldValue>p1</keyFieldValue>");
             Assert.Equal("", Values(Query("replace", "red", ""), "Id"));
+            Call("AddDocument", "<indexName>replace</indexName>" + Doc("document", "Id", "P-7", "Title", "red fuse"));
+            Call("RemoveDocument", "<indexName>replace</indexName><keyFieldValue>P-7</keyFieldValue>");
+            Assert.Equal("", Values(Query("replace", "red", ""), "Id"));
         }
 
         [Fact]
@@ -166,7 +169,7 @@ namespace Melnotro.Tests
             XDocument page = Call("Query", "<indexName>sort</indexName><request><Query>*</Query><FieldsToSearchIn><string>Title</string></FieldsToSearchIn>"
                 + byQty + "<Offset>1</Offset><PageSize>1</PageSize></request>");
             Assert.Equal("p3", Values(page, "Id"));
-            Assert.Equal("2", Result(page, "total"));
+            Assert.Equal("3", Result(page, "total"));
             Assert.Equal("2", Result(Query("sort", "*", byQty + "<MaxCount>2</MaxCount>"), "total"));
 
             XDocument parts = Query("sort", "small", "<FieldsToReturn><ReturnField><Name>Title</Name><ReturnPart>ValueAndOffsets</ReturnPart></ReturnField>"
@@ -210,6 +213,14 @@ namespace Melnotro.Tests
             Assert.Equal("p1,p3", Values(QueryEx("cache", "red", ""), "Id"));
             Call("AddDocument", "<indexName>cache</indexName>" + Doc("document", "Id", "p4", Text, "red relay"));
             Assert.Equal("p1,p3,p4", Values(QueryEx("cache", "red", ""), "Id"));
+        }
+
+        [Fact]
+        public void QueryExCacheKeepsEachMaxCount()
+        {
+            CreateParts("maxcount");
+            Assert.Equal("p1", Values(QueryEx("maxcount", "red", "<MaxCount>1</MaxCount>"), "Id"));
+            Assert.Equal("p1,p3", Values(QueryEx("maxcount", "red", "<MaxCount>5</MaxCount>"), "Id"));
         }
 
         [Fact]

@@ -542,7 +542,8 @@ namespace SearchEngine
                 if (vectorField && hit != null && documentField != null)
                     AddDocumentOffsets(documentField, fieldQuery, indexReader, hit.Doc);
 
-                fields.Add(documentField);
+                if (documentField != null)
+                    fields.Add(documentField);
             }
 
             document.Fields = fields.ToArray();
@@ -561,6 +562,9 @@ namespace SearchEngine
 
             lock (indexReaderSync)
             {
+                if (indexReader != null)
+                    indexReader.Dispose();
+
                 indexReader = null;
             }
         }
@@ -632,9 +636,9 @@ namespace SearchEngine
             return s;
         }
 
-        private CachedQuery BuildSearchQueryEx(string queryText, DocumentField[] Filters)
+        private CachedQuery BuildSearchQueryEx(string queryText, DocumentField[] Filters, int maxCount)
         {
-            string queryString = queryText;
+            string queryString = maxCount + ":" + queryText;
 
             if (Filters != null)
                 foreach (DocumentField f in Filters)
@@ -680,7 +684,7 @@ namespace SearchEngine
                     foreach (DocumentField f in Filters)
                     {
                         Query subq = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", ka).Parse(
-                                                f.Name + ":\"" + f.Value + "\"");
+                                                f.Name + ":\"" + QueryParser.Escape(f.Value) + "\"");
                         if (fn_counter[f.Name] < 2)
                         {
                             booleanQuery.Add(subq, Occur.MUST);
@@ -867,19 +871,20 @@ namespace SearchEngine
             Filter filter = CreateFilter(request.Filters);
             Sort sorting = CreateSort(request.SortFields);
 
-            ScoreDoc[] hits;
+            TopDocs topDocs;
             int maxCount = request.MaxCount == 0 ? request.Offset + request.PageSize : request.MaxCount;
 
 
             if (sorting == null)
-                hits = searcher.Search(query, filter, maxCount).ScoreDocs;
+                topDocs = searcher.Search(query, filter, maxCount);
             else
             {
-                hits = searcher.Search(query, filter, maxCount, sorting, true, false).ScoreDocs;
+                topDocs = searcher.Search(query, filter, maxCount, sorting, true, false);
             }
+            ScoreDoc[] hits = topDocs.ScoreDocs;
 
             response = new QueryResponseClass();
-            response.Total = hits.Length;
+            response.Total = request.MaxCount == 0 ? topDocs.TotalHits : hits.Length;
 
             FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(query);
 
@@ -907,7 +912,7 @@ namespace SearchEngine
             {
                 IndexSearcher searcher = new IndexSearcher(GetIndexReader());
                 Sort sorting = CreateSort(request.SortFields);
-                CachedQuery qu = BuildSearchQueryEx(request.Query, request.Filters);
+                CachedQuery qu = BuildSearchQueryEx(request.Query, request.Filters, request.MaxCount);
 
                 ScoreDoc[] hits;
                 int maxCount = request.MaxCount == 0 ? int.MaxValue : request.MaxCount;
@@ -1090,7 +1095,7 @@ namespace SearchEngine
             lock (indexReaderSync)
             {
                 QueryParser qp = CreateQueryParser(LUCENE_VERSION, keyField.Name, analyzer);
-                writer.DeleteDocuments(qp.Parse(QueryParser.Escape(keyFieldValue)));
+                writer.DeleteDocuments(keyField.Index == FieldIndex.Index ? qp.Parse(QueryParser.Escape(keyFieldValue)) : new TermQuery(new Term(keyField.Name, keyFieldValue)));
 
                 writer.Commit();
             }
