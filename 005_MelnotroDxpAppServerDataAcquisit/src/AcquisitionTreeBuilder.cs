@@ -404,6 +404,16 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 		private bool CanExpandItemRevisionsForItem(AcquisitionNodeItem itemNode) {
 			return itemNode.Parent == null || itemNode.Parent.Kind != AcquisitionNodeKind.Revision;
 		}
+		/// <summary>
+		/// Links that form a cycle lead back to a node already above this one; its links are then
+		/// listed but not followed again.
+		/// </summary>
+		private bool CanExpandLinks(AcquisitionNodeAbstract node) {
+			for (var parent = node.Parent; parent != null; parent = parent.Parent) {
+				if (parent.Kind == node.Kind && parent.SourceGuid == node.SourceGuid) return false;
+			}
+			return true;
+		}
 		private void ExpandFolderNode(AcquisitionNodeFolder folderNode) {
 			var folders = GetFolderNodes(folderNode);
 			foreach (var folder in folders) {
@@ -422,7 +432,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 			}
 			var itemLinks = GetItemLinksNodes(itemNode);
 			foreach (var itemLink in itemLinks) {
-				ExpandItemLinkNode(itemLink);
+				if (CanExpandLinks(itemNode)) ExpandItemLinkNode(itemLink);
 			}
 		}
 		private void ExpandItemLinkNode(AcquisitionNodeItemLink itemLink) {
@@ -439,7 +449,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 			}
 			var revLinks = GetRevisionLinksNodes(itemRevisionNode);
 			foreach (var revLink in revLinks) {
-				ExpandRevisionLinkNode(revLink);
+				if (CanExpandLinks(itemRevisionNode)) ExpandRevisionLinkNode(revLink);
 			}
 		}
 		private void ProcessTargets(AcquisitionTree tree) {

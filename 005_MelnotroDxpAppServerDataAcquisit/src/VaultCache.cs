@@ -24,6 +24,8 @@ namespace Melnotro.DxpAppServer.DataAcquisition
 
     Dictionary<string, VaultItemRevision> revisionGuidObjectCache = new Dictionary<string, VaultItemRevision>();
     Dictionary<string, VaultItemRevisionLinkList> revisonGuidLinksCache = new Dictionary<string, VaultItemRevisionLinkList>();
+    // Items and revisions already taken as a level by CacheItemTree or CacheRevisionTree.
+    HashSet<string> treeGuids = new HashSet<string>();
 
 
     IVault vault;
@@ -53,6 +55,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
 
     public VaultItemRevisionList CacheRevisions(List<string> revisionGuids, bool includeParams)
     {
+      if (revisionGuids.Count == 0) { return new VaultItemRevisionList(); }
       // Revision life-cycle state is always requested. Parameters are added only when the caller
       // asks for them.
       VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeRevisionLifeCycleState);
@@ -171,6 +174,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
 
     public void CacheItemTree(List<string> itemGuids, bool skipInitialItems)
     {
+      itemGuids = itemGuids.Where(g => treeGuids.Add(g)).ToList();
       if (itemGuids.Count == 0) { return; }
       List<string> childGuids = new List<string>();
       VaultItemRevisionList revisitions = null;
@@ -187,8 +191,8 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       // through revision links.
       revisitions = CacheRevisions(revisionLinks);
       foreach (VaultItemRevision revision in revisitions) { childGuids.Add(revision.ItemGUID); }
-      // Recursion stops only when a level yields no child GUIDs. A GUID met again is fetched
-      // again, and its cache entries stay as first stored.
+      // Recursion stops when a level yields no child GUIDs that an earlier level has not taken, so
+      // links that form a cycle end here.
       CacheItemTree(childGuids, false);
     }
 
@@ -201,6 +205,8 @@ namespace Melnotro.DxpAppServer.DataAcquisition
 
     public void CacheRevisionTree(List<string> revisions)
     {
+      // A revision taken by an earlier level is not taken again, so links that form a cycle end.
+      revisions = revisions.Where(g => treeGuids.Add(g)).ToList();
       if (revisions.Count == 0) { return; }
       List<string> childGuids = new List<string>();
       VaultItemRevisionList revisitions = null;
@@ -218,6 +224,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       // level.
       items = CacheItems(links, true);
       revisitions = CacheRevisions(items);
+      foreach (VaultItemRevision revision in revisitions) { childGuids.Add(revision.GUID); }
       revisionLinks = CacheRevisionLinks(revisitions);
       foreach (VaultItemRevisionLink link in revisionLinks) { childGuids.Add(link.ChildItemRevisionGUID); }
       CacheRevisionTree(childGuids);

@@ -41,6 +41,25 @@ namespace Melnotro.Tests
         }
 
         [Fact]
+        public void ItemLinksAreFollowedToTheEndAndACycleOnce()
+        {
+            // OUT1 and SIM1 of folder F3 link each other; builds that do not end fail the test
+            IVault cycle = VaultManager.RegisterVault(Vaults.Write(Path.Combine(root, "Cycle"), Guid.NewGuid().ToString(), Vaults.SourceRows
+                + "<ItemLink GUID='IL2' ParentItemGUID='OUT1' ChildItemGUID='SIM1'/><ItemLink GUID='IL3' ParentItemGUID='SIM1' ChildItemGUID='OUT1'/>"), "s");
+            AcquisitionTree[] trees = null;
+            var build = new System.Threading.Thread(() => trees = new[] {
+                new AcquisitionTreeBuilder(cycle, target).BuildFromFolders("F3"), new AcquisitionTreeBuilder(cycle, target).BuildFromRevisions(new[] { "OUTR1" }.ToList()) }, 1 << 30) { IsBackground = true };
+            build.Start();
+            Assert.True(build.Join(20000));
+            Assert.Equal(new[] {
+                "Folder F3", ".Item OUT1", "..Revision OUTR1", "..ItemLink IL2", "...Item SIM1", "....Revision SIMR1", "....ItemLink IL3", ".....Item OUT1", "......Revision OUTR1", "......ItemLink IL2",
+                ".Item SIM1", "..Revision SIMR1", "..ItemLink IL3", "...Item OUT1", "....Revision OUTR1", "....ItemLink IL2", ".....Item SIM1", "......Revision SIMR1", "......ItemLink IL3",
+                ".Item PCL1", "..Revision PCLR1" }, Outline(trees[0].Items));
+            Assert.Equal(new[] { "Revision OUTR1", ".Item OUT1", "..ItemLink IL2", "...Item SIM1", "....Revision SIMR1", "....ItemLink IL3", ".....Item OUT1", "......Revision OUTR1", "......ItemLink IL2" },
+                Outline(trees[1].Items));
+        }
+
+        [Fact]
         public void BuildNormilizedNamesNewRevisionsFromTheTargetsNamingScheme()
         {
             AcquisitionTree tree = new AcquisitionTreeBuilder(source, target).BuildNormilized("CMP1R1");

@@ -90,6 +90,18 @@ namespace Melnotro.Tests
             Assert.Single(XElement.Load(Path.Combine(target, "vault.xml")).Elements("AcquisitionPointer"), p => A(p, "SourceGUID") == "OUTR1");
         }
 
+        [Fact]
+        public void LinksThatFormACycleAreAcquiredOnce()
+        {
+            // OUTR1 links SIMR1, and SIM1 links OUT1 back
+            string source = Path.Combine(server.DataPath, "Source", "vault.xml");
+            File.WriteAllText(source, File.ReadAllText(source).Replace("</Vault>", "<RevisionLink GUID='RL3' ParentItemRevisionGUID='OUTR1' ChildItemRevisionGUID='SIMR1'/><ItemLink GUID='IL2' ParentItemGUID='SIM1' ChildItemGUID='OUT1'/></Vault>"));
+            Assert.Null(Soap.FaultDetail(ServiceTests.ExecuteTree(server, "OUTR1")));
+            XElement vault = XElement.Load(Path.Combine(target, "vault.xml"));
+            Assert.Equal(new[] { "IL2", "OUT1", "OUTR1", "SIM1", "SIMR1" }, vault.Elements("AcquisitionPointer").Skip(4).Select(p => A(p, "SourceGUID")).OrderBy(g => g));
+            Assert.Single(vault.Elements("RevisionLink"));
+        }
+
         /// <summary>
         /// The executor makes the target folders before anything can fail, so only folders may be
         /// added; the items, revisions, links, pointers and archives stay as they were.

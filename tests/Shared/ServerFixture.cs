@@ -65,6 +65,8 @@ namespace Melnotro.Tests
 
         public void Stop()
         {
+            if (process.HasExited)
+                return;
             process.StandardInput.WriteLine();
             if (!process.WaitForExit(20000))
                 process.Kill();
