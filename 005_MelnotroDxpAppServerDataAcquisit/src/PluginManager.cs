@@ -59,9 +59,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition
             var types = pluginAssembly.GetTypes();            
             foreach (var t in types)
             {
-                // Only types that implement the interface directly or by inheritance qualify; each
-                // needs a public parameterless constructor for Activator.
-                if (t.GetInterfaces().Contains(typeof(IAcquisitionFilter)))
+                // Only concrete types that implement the interface directly or by inheritance
+                // qualify; each needs a public parameterless constructor for Activator.
+                if (!t.IsAbstract && t.GetInterfaces().Contains(typeof(IAcquisitionFilter)))
                 {
                     IAcquisitionFilter f = (IAcquisitionFilter)Activator.CreateInstance(t);
                     // Filters with an empty guid are silently skipped.

@@ -93,13 +93,22 @@ namespace Melnotro.Tests
         public void FilterSettingsSurviveARestartAndAnUnknownFilterIsRefused()
         {
             const string layerChanger = "07D691D0-66DE-4E8F-B70A-0AF17B259C13";  // a sample filter of 006 in the plug-ins folder
+            const string pclFilter = "1FE5F04D-B079-4CCC-9210-56C067144F98";  // a built-in filter
             string item = "<Params><AcquisitionFilterParameter><Items><ParameterItem><Name>NEWCOLOR</Name><Value>255</Value></ParameterItem></Items></AcquisitionFilterParameter></Params>";
+            Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>" + pclFilter + "</Guid><Name>PCL</Name><IsSystem>true</IsSystem><IsEnabled>true</IsEnabled>" + item + "</filterSettings>")));
             Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>" + layerChanger + "</Guid><Name>Layer changer</Name><IsSystem>false</IsSystem><IsEnabled>false</IsEnabled>" + item + "</filterSettings>")));
+            // a plug-in whose abstract filter class comes before its filter
+            Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters(new[] { Path.Combine(server.HostPath, "bin", "Melnotro.Sdk.DxpAppServer.dll") },
+                Path.Combine(server.HostPath, "bin", "plugins", "Plugin.dll")), "public abstract class A : Melnotro.Sdk.DxpAppServer.AcquisitionFilterAbstract {} public class B : A { public B() { Guid = \"B\"; } }").Errors.HasErrors);
             server.Restart();
 
             XElement settings = Call("GetFilterSettings", "").Descendants(M + "AcquisitionFilterSettings").Single(s => s.Element(M + "Guid").Value == layerChanger);
             Assert.Equal(new[] { layerChanger, "false" }, new[] { "Guid", "IsEnabled" }.Select(e => settings.Element(M + e).Value));
             Assert.Equal(new[] { "NEWCOLOR", "255" }, settings.Descendants(M + "ParameterItem").Single().Elements().Select(e => e.Value));
+            Assert.Contains(Call("GetFilterSettings", "").Descendants(M + "Guid"), g => g.Value == "B");
+            // a save writes every filter's settings: the built-in filter's as loaded after the restart
+            Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>" + layerChanger + "</Guid><Name>Layer changer</Name><IsSystem>false</IsSystem><IsEnabled>false</IsEnabled>" + item + "</filterSettings>")));
+            Assert.Contains("NEWCOLOR", File.ReadAllText(Path.Combine(server.DataPath, "settings", "plugins", pclFilter + ".xml")));
 
             XElement fault = Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>NONE</Guid><Name>None</Name><IsSystem>false</IsSystem><IsEnabled>true</IsEnabled></filterSettings>"));
             Assert.Contains("Unknow filter None with Guid NONE", fault.Value);

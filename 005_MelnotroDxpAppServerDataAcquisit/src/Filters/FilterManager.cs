@@ -100,12 +100,14 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
         private FilterManager() { }
 
         /// <summary>
-        /// Left empty until the static constructor sets it; filters registered before that line
-        /// resolve their settings file against an empty folder.
+        /// Left empty until the static constructor sets it, before any filter is registered.
         /// </summary>
         static string settingPath = "";
         static FilterManager()
         {
+            // The settings path must be set before the built-in filters and the plug-ins are
+            // registered, since each registration reads its settings file from here.
+            settingPath = AppsServerConfigWrapper.Instance.GetDataPath("settings", "plugins");
             // initialize filters also:
             RegisterFilter(new AcquisitionFilterMetaLinkReplacer());
             // Built-in filters are registered before plug-ins, so a plug-in reusing a built-in
@@ -115,9 +117,6 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
             
             var pm = new DataAcquisition.PluginManager();
             pm.OnLoadFilter += new FilterLoadHandler(RegisterFilter);
-            // The settings path must be set before LoadPlugins, since each plug-in registration
-            // reads its settings file from here.
-            settingPath = AppsServerConfigWrapper.Instance.GetDataPath("settings", "plugins");
             pm.LoadPlugins();
            
         }
