@@ -37,17 +37,17 @@ namespace Melnotro.Tests
         }
 
         [Fact]
-        public void PclFilterLeavesThePclAloneWhenBothVaultsShareTheCatalog()
+        public void PclFilterNamesTheTargetButKeepsThePartsWhenBothVaultsShareTheCatalog()
         {
             const string pcl = "VaultGUID=" + SourceVault + "\nItemGUID=S-ITEM\nRevisionGUID=S-REV\nPartGUID=S-M1\n";
             string file = Path.Combine(root, "data", "Part.pcl");
             File.WriteAllText(file, pcl);
             var parameters = new FilterExecutionParameters(new Dictionary<string, string> { { SourceVault, TargetVault } },
-                Vault("Source", SourceVault, "Catalog"), Vault("Target", TargetVault, "Catalog"), new VaultItemRevision());
+                Vault("Source", SourceVault, "Catalog"), Vault("Target", TargetVault, "Catalog"), new VaultItemRevision { GUID = "T-REV", ItemGUID = "T-ITEM" });
 
             ((IAcquisitionFilterData)new DataAcquisitionPclFilter()).Process(parameters, Path.Combine(root, "data"));
 
-            Assert.Equal(pcl, File.ReadAllText(file));
+            Assert.Equal("VaultGUID=" + TargetVault + "\nItemGUID=T-ITEM\nRevisionGUID=T-REV\nPartGUID=S-M1\n", File.ReadAllText(file));
         }
     }
 }

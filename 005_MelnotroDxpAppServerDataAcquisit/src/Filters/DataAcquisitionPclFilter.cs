@@ -25,8 +25,6 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
         public void Process(IFilterExecutionParameters configuration, string dataFolder)
         {
-            // Nothing to move when both vaults share the same part catalog.
-            if (configuration.SourceVault.PartCatalogUrl == configuration.TargetVault.PartCatalogUrl) return;            
             new PclFilter(configuration, dataFolder).Run();
         }
 
@@ -63,7 +61,8 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                 pclFile.ItemGuid = configuration.Revision.ItemGUID;
                 pclFile.RevisionGuid = configuration.Revision.GUID;
 
-                ProcessMItems(pclFile);
+                // Nothing to move when both vaults share the same part catalog.
+                if (configuration.SourceVault.PartCatalogUrl != configuration.TargetVault.PartCatalogUrl) ProcessMItems(pclFile);
 
                 pclFile.SaveToFile(file);
             }
