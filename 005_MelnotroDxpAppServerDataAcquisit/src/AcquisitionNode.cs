@@ -14,6 +14,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     [XmlInclude(typeof (AcquisitionNodeRevision))]
     [XmlInclude(typeof (AcquisitionNodeRevisionLink))]
     [XmlInclude(typeof (AcquisitionNodeItemLink))]
+    [XmlInclude(typeof (AcquisitionNodeFolder))]
     public abstract class AcquisitionNodeAbstract : ICloneable
     {
         #region nested classes
@@ -251,6 +252,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         {
             AcquisitionNodeRevision result = new AcquisitionNodeRevision();
             result.SourceItemGUID = SourceItemGUID;
+            result.ReleaseNote = ReleaseNote;
             return result;
         }
     }

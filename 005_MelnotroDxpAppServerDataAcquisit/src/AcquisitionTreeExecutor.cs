@@ -127,6 +127,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
 
         private void InitializeDisabledFilters()
         {
+            disabledFilters.Clear();
             var settings = FilterManager.FilterSettings.Values;
             foreach (AcquisitionFilterSettings setting in settings)
             {

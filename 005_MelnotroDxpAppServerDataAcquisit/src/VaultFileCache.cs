@@ -50,10 +50,19 @@ namespace Melnotro.DxpAppServer.DataAcquisition
                 // Move the file from the temp directory to the cache directory
                 if (!File.Exists(cacheFileName))
                 {
-                    // If another caller cached the same revision during the download, the existing
-                    // file is kept and this temp copy stays in the temp directory.
-                    File.Move(tmpFileName, cacheFileName);
+                    // If another caller cached the same revision during the download, even between
+                    // the check and the move, the existing file is kept and this temp copy is deleted
+                    // below.
+                    try
+                    {
+                        File.Move(tmpFileName, cacheFileName);
+                    }
+                    catch (IOException)
+                    {
+                        if (!File.Exists(cacheFileName)) throw;
+                    }
                 }
+                File.Delete(tmpFileName);
             }
 
             return cacheFileName;
