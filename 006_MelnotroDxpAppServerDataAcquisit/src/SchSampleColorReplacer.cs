@@ -119,13 +119,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
         private void ProcessComponentObject(ref ISchComponentProperties componentObject,
             List<AcquisitionFilterSettings.AcquisitionFilterParameter> groupFilterParams)
         {
-            byte fillType = 0;
-            int oldColor = -1;
-            int newColor = -1;
-
             for (int i = 0; i < groupFilterParams.Count; i++)
             {
-                fillType = 0; oldColor = -1; newColor = -1; // each group from its own values only
+                // each group from its own values only
+                byte fillType = 0;
+                int oldColor = -1;
+                int newColor = -1;
                 ProcessParams(groupFilterParams[i], ref fillType, ref oldColor, ref newColor);
 
                 if (newColor != -1)
@@ -136,13 +135,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
         private void ProcessPrimitiveObject(ref ISchBasicContainerProperties compPrimitive,
             List<AcquisitionFilterSettings.AcquisitionFilterParameter> groupFilterParams)
         {
-            byte fillType = 0;
-            int oldColor = -1;
-            int newColor = -1;
-
             for (int i = 0; i < groupFilterParams.Count; i++)
             {
-                fillType = 0; oldColor = -1; newColor = -1; // each group from its own values only
+                // each group from its own values only
+                byte fillType = 0;
+                int oldColor = -1;
+                int newColor = -1;
                 ProcessParams(groupFilterParams[i], ref fillType, ref oldColor, ref newColor);
                 if (newColor != -1)
                     ChangePrimitivesColors(compPrimitive, ref fillType, ref oldColor, ref newColor);
