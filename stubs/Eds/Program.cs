@@ -1,5 +1,5 @@
 /*
- * Stand-in for the event distribution server (EDS) that 003's SearchIndexQueue plug-in (Queue.cs)
+ * Stand-in for the event distribution server (EDS) that the SearchIndexQueue plug-in (Queue.cs)
  * polls over SOAP, because the real server cannot be had. Started as `mono Eds.exe [port]`
  * (default 8087), it listens on 127.0.0.1 at any path and answers the calls Queue builds:
  * RegisterEventChannel, RegisterEventListener, ReadEvents and ProcessEvents, plus SendEvent

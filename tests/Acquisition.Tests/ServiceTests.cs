@@ -92,7 +92,7 @@ namespace Melnotro.Tests
         [Fact]
         public void FilterSettingsSurviveARestartAndAnUnknownFilterIsRefused()
         {
-            const string layerChanger = "07D691D0-66DE-4E8F-B70A-0AF17B259C13";  // a sample filter of 006 in the plug-ins folder
+            const string layerChanger = "07D691D0-66DE-4E8F-B70A-0AF17B259C13";  // a sample filter of .Samples in the plug-ins folder
             const string pclFilter = "1FE5F04D-B079-4CCC-9210-56C067144F98";  // a built-in filter
             string item = "<Params><AcquisitionFilterParameter><Items><ParameterItem><Name>NEWCOLOR</Name><Value>255</Value></ParameterItem></Items></AcquisitionFilterParameter></Params>";
             Assert.Null(Soap.FaultDetail(Call("SaveFilterSettings", "<filterSettings><Guid>" + pclFilter + "</Guid><Name>PCL</Name><IsSystem>true</IsSystem><IsEnabled>true</IsEnabled>" + item + "</filterSettings>")));

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Melnotro.Tests
 {
-    /// <summary>Runs out/example: the MVC example application showing 001's header, navigation and footer.</summary>
+    /// <summary>Runs out/example: the MVC example application showing Melnotro.Classes' header, navigation and footer.</summary>
     public class ExampleFixture : ServerFixture
     {
         public ExampleFixture() : base("out/example")

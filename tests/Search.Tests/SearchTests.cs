@@ -5,7 +5,7 @@ using Xunit;
 namespace Melnotro.Tests
 {
     /// <summary>
-    /// The search service (007 over 003) over SOAP through LocalWebServer.
+    /// The search service (WebService over SearchEngine) over SOAP through LocalWebServer.
     /// </summary>
     public class SearchTests : IClassFixture<SearchFixture>
     {
