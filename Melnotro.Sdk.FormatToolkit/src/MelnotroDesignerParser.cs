@@ -14,10 +14,10 @@ namespace Melnotro.Sdk.FormatToolkit
                                                           ISchLibrary schLibrary, [MarshalAs(UnmanagedType.BStr)]out string message);
         [DllImport("MelnotroFormatNative.dll", EntryPoint = "LoadSchDocument", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         private static extern void InternalLoadSchDocument([MarshalAs(UnmanagedType.BStr)]string filename,
-                                                          out ISchScheetProperties schLibrary, [MarshalAs(UnmanagedType.BStr)]out string message);
+                                                          out ISchScheetProperties schDocument, [MarshalAs(UnmanagedType.BStr)]out string message);
         [DllImport("MelnotroFormatNative.dll", EntryPoint = "SaveSchDocument", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         private static extern void InternalSaveSchDocument([MarshalAs(UnmanagedType.BStr)]string filename,
-                                                          ISchScheetProperties schLibrary, [MarshalAs(UnmanagedType.BStr)]out string message);
+                                                          ISchScheetProperties schDocument, [MarshalAs(UnmanagedType.BStr)]out string message);
 
         /*PCB Load/Save Functions*/
         [DllImport("MelnotroFormatNative.dll", EntryPoint = "LoadPcbLibrary", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
@@ -76,12 +76,12 @@ namespace Melnotro.Sdk.FormatToolkit
             return result;
         }
 
-        public void SaveSchDocument(ISchScheetProperties library, string filename)
+        public void SaveSchDocument(ISchScheetProperties document, string filename)
         {
             var message = "";
             try
             {
-                InternalSaveSchDocument(filename, library, out message);
+                InternalSaveSchDocument(filename, document, out message);
             }
             catch (Exception ex)
             {
