@@ -147,12 +147,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
             }
         }
 
-        private static void ChangePrimitivesColors(ISchBasicContainerProperties compPrimitivecompPrimitive,
+        private static void ChangePrimitivesColors(ISchBasicContainerProperties compPrimitive,
             ref byte fillType, ref int oldColor, ref int newColor)
         {
-            if (compPrimitivecompPrimitive is ISchGraphicalObjectProperties)
+            if (compPrimitive is ISchGraphicalObjectProperties)
             {
-                ISchGraphicalObjectProperties graph = compPrimitivecompPrimitive as ISchGraphicalObjectProperties;
+                ISchGraphicalObjectProperties graph = compPrimitive as ISchGraphicalObjectProperties;
 
                 if (fillType == 0 || fillType == SchColorFilterFillType.Line)
                 {
