@@ -167,7 +167,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                 }
 
                 // Object ID 2 is a pin.
-                if (fillType == 0 || (fillType == SchColorFilterFillType.Pin && graph.GetObjectID() == 2))
+                if (fillType == 0 || (fillType == SchColorFilterFillType.Pin && graph.GetObjectID() == MelnotroSchematicObjectType.CodePin))
                 {
                     if (oldColor == -1 || oldColor == graph.GetColor())
                         graph.SetColor(newColor);
