@@ -89,12 +89,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                             byte objectPrimitiveType = primitiveObject.GetPrimetiveType();
 
                             // designator is a special case as it has the same type as other text objects.
-                            if (objectPrimitiveType == (byte)MelnotroPrimitiveType.TextObject)
+                            if (objectPrimitiveType == MelnotroPrimitiveType.TextObject)
                             {
                                 IPcbPrimitivesTextObject primitiveTextObject = primitiveObject as IPcbPrimitivesTextObject;
 
                                 // Check that a text was requested and that its designator flag matches.
-                                if (primitiveType == (byte)MelnotroPrimitiveType.TextObject &&
+                                if (primitiveType == MelnotroPrimitiveType.TextObject &&
                                     primitiveTextIsDesignator == primitiveTextObject.GetIsDesignator())
                                     ProcessPrimitiveLayer(primitiveObject, startPrimitiveLayer, endPrimitveLayer);
                             }
@@ -130,7 +130,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                         primitiveType = GetPrimitiveType(filterParameters.Items[i].Value);
                         if (primitiveType == DesignatorObject)
                         {
-                            primitiveType = (byte)MelnotroPrimitiveType.TextObject;
+                            primitiveType = MelnotroPrimitiveType.TextObject;
                             textIsDesignator = true;
                         }
                         break;
@@ -153,25 +153,25 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
             switch (primitiveName.ToUpper())
             {
                 case PcbPrimitiveNames.ArcObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.ArcObject;
+                    primitiveType = MelnotroPrimitiveType.ArcObject;
                 	break;
                 case PcbPrimitiveNames.PadObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.PadObject;
+                    primitiveType = MelnotroPrimitiveType.PadObject;
                 	break;
                 case PcbPrimitiveNames.ViaObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.ViaObject;
+                    primitiveType = MelnotroPrimitiveType.ViaObject;
                 	break;
                 case PcbPrimitiveNames.TrackObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.TrackObject;
+                    primitiveType = MelnotroPrimitiveType.TrackObject;
                 	break;
                 case PcbPrimitiveNames.TextObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.TextObject;
+                    primitiveType = MelnotroPrimitiveType.TextObject;
                     break;
                 case PcbPrimitiveNames.FillObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.FillObject;
+                    primitiveType = MelnotroPrimitiveType.FillObject;
                     break;
                 case PcbPrimitiveNames.ComponentBodyObject:
-                    primitiveType = (byte)MelnotroPrimitiveType.ComponentBodyObject;
+                    primitiveType = MelnotroPrimitiveType.ComponentBodyObject;
                     break;
                 case PcbPrimitiveNames.DesignatorObject:
                     primitiveType = DesignatorObject;
