@@ -74,14 +74,14 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                     {
                         primitiveType = 0;
                         primitiveTextIsDesignator = false;
-                        startPrimitiveLayer = 0;
-                        endPrimitveLayer = 0;
+                        startPrimitiveLayer = MelnotroLayers.V6_NoLayer;
+                        endPrimitveLayer = MelnotroLayers.V6_NoLayer;
 
                         ProcessParams(configuration.FilterSettings.Params[k], ref primitiveType, ref primitiveTextIsDesignator, 
                             ref startPrimitiveLayer, ref endPrimitveLayer);
 
                         // Check if target layer was defined.
-                        if (endPrimitveLayer == 0)
+                        if (endPrimitveLayer == MelnotroLayers.V6_NoLayer)
                             continue;
 
                         if (primitiveType != 0)
@@ -115,7 +115,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
         private void ProcessPrimitiveLayer(IPcbPrimitivesObject primitiveObject, byte sourceLayer, byte targetLayer)
         {
-            if (sourceLayer == 0 || sourceLayer == primitiveObject.GetLayer())
+            if (sourceLayer == MelnotroLayers.V6_NoLayer || sourceLayer == primitiveObject.GetLayer())
                 primitiveObject.SetLayer(targetLayer);
         }
 
