@@ -18,8 +18,6 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
         protected override void DoProcessFile(IFilterExecutionParameters configuration, string extention, string filename)
         {
-            var parser = new MelnotroDesignerParser();
-
             if (extention.ToUpper() == FileExtention.ToUpper())
             {
                 // read: a byte order mark names the encoding, else each byte is read as one
