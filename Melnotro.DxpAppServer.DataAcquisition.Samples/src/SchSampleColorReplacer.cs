@@ -147,12 +147,12 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
             }
         }
 
-        private static void ChangePrimitivesColors(ISchBasicContainerProperties compPrimitivecompPrimitive,
+        private static void ChangePrimitivesColors(ISchBasicContainerProperties compPrimitive,
             ref byte fillType, ref int oldColor, ref int newColor)
         {
-            if (compPrimitivecompPrimitive is ISchGraphicalObjectProperties)
+            if (compPrimitive is ISchGraphicalObjectProperties)
             {
-                ISchGraphicalObjectProperties graph = compPrimitivecompPrimitive as ISchGraphicalObjectProperties;
+                ISchGraphicalObjectProperties graph = compPrimitive as ISchGraphicalObjectProperties;
 
                 if (fillType == 0 || fillType == SchColorFilterFillType.Line)
                 {
@@ -167,7 +167,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                 }
 
                 // Object ID 2 is a pin.
-                if (fillType == 0 || (fillType == SchColorFilterFillType.Pin && graph.GetObjectID() == 2))
+                if (fillType == 0 || (fillType == SchColorFilterFillType.Pin && graph.GetObjectID() == MelnotroSchematicObjectType.CodePin))
                 {
                     if (oldColor == -1 || oldColor == graph.GetColor())
                         graph.SetColor(newColor);
