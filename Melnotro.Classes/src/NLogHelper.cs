@@ -29,8 +29,8 @@ namespace Melnotro.Classes
 
             config.AddTarget("logfile", fileTarget);
             // Messages at Info level and above, from every logger, are written.
-            LoggingRule rule2 = new LoggingRule("*", LogLevel.Info, fileTarget);
-            config.LoggingRules.Add(rule2);
+            LoggingRule rule = new LoggingRule("*", LogLevel.Info, fileTarget);
+            config.LoggingRules.Add(rule);
 
             LogManager.Configuration = config;
             LogManager.ReconfigExistingLoggers();
