@@ -246,9 +246,8 @@ namespace Melnotro.Classes
             // With no subfolders, the result is just this directory.
             paths[0] = Path.GetDirectoryName(dbFilePath);
             subFolders.CopyTo(paths, 1);
-            string result = Path.Combine(paths);
 
-            return result;
+            return Path.Combine(paths);
         }
     }
 }
