@@ -214,16 +214,16 @@ namespace Melnotro.DxpAppServer.DataAcquisition
             switch (nodeKind)
             {
                 case AcquisitionNodeKind.Item:
-                    result = 0;
+                    result = (int)AcquisitionPointerObjectType.Item;
                     break;
                 case AcquisitionNodeKind.Revision:
-                    result = 1;
+                    result = (int)AcquisitionPointerObjectType.Revision;
                     break;
                 case AcquisitionNodeKind.ItemLink:
-                    result = 2;
+                    result = (int)AcquisitionPointerObjectType.ItemLink;
                     break;
                 case AcquisitionNodeKind.RevisionLink:
-                    result = 3;
+                    result = (int)AcquisitionPointerObjectType.RevisionLink;
                     break;
             }
             return result;
