@@ -182,7 +182,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 		private void InitializeContentTypes() {
 			supportedContentTypes.Clear();
 			
-            var targetContentTypes = targetVault.GetContentTypes((string)null, (VaultRequestOptions)null);
+            var targetContentTypes = targetVault.GetContentTypes(null, null);
 			foreach (VaultContentType targetContentType in targetContentTypes) {
 				supportedContentTypes.Add(targetContentType.GUID);
 			}
