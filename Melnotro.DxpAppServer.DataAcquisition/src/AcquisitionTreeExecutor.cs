@@ -98,8 +98,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         {
             foreach (AcquisitionNodeAbstract obj in acquisitionTree.Recursive())
             {
-                var kind = obj.Kind;
-                switch (kind)
+                switch (obj.Kind)
                 {
                     case AcquisitionNodeKind.Item:
 

@@ -124,14 +124,13 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         [WebMethod]
         public List<AcquisitionServerDefault> GetServerDefaults()
         {
-            var result = AcquisitionServerDefaultsManager.Instance.ServerDefaults; 
-            return result;
+            return AcquisitionServerDefaultsManager.Instance.ServerDefaults;
         }
 
         [WebMethod]
         public void Test(string data)
         {
-            var t = FilterManager.Filters.ToString();
+            FilterManager.Filters.ToString();
         }
         void InitVaults(
             string sourceVaultGuid, string sourceVaultSession, 

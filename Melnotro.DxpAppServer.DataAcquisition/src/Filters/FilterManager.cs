@@ -156,8 +156,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
         private static string GetFilterSettingFileName(string guid)
         {
             // For example guid "ABC" gives "<settingPath>\ABC.xml".
-            var file = Path.Combine(settingPath, string.Format("{0}.xml", guid));
-            return file;
+            return Path.Combine(settingPath, string.Format("{0}.xml", guid));
         }
 
         private static void RegisterDataFilter(string contentTypeGuid, IAcquisitionFilterData filter)
