@@ -36,9 +36,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     {
       // The GUID list goes into one "GUID IN (...)" filter, so all folders come back in a single
       // request.
-      VaultFolderList f = vault.GetFolders(string.Format("GUID IN ({0})", CH.GuidFilterFromList(folderGuids)), null);
-      RegisterFoldersInCache(f);
-      return f;
+      VaultFolderList folders = vault.GetFolders(string.Format("GUID IN ({0})", CH.GuidFilterFromList(folderGuids)), null);
+      RegisterFoldersInCache(folders);
+      return folders;
     }
 
     public void CacheChildFolders(VaultFolderList folders, bool recursive, VaultFolderList resultList)
@@ -58,11 +58,11 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       if (revisionGuids.Count == 0) { return new VaultItemRevisionList(); }
       // Revision life-cycle state is always requested. Parameters are added only when the caller
       // asks for them.
-      VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeRevisionLifeCycleState);
-      if (includeParams) { r.Add(VaultRequestOption.IncludeParameters); }
-      VaultItemRevisionList l = vault.GetItemRevisions(string.Format("GUID IN ({0})", CH.GuidFilterFromList(revisionGuids)), r);
-      RegisterRevisionsInCache(l);
-      return l;
+      VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeRevisionLifeCycleState);
+      if (includeParams) { options.Add(VaultRequestOption.IncludeParameters); }
+      VaultItemRevisionList revisions = vault.GetItemRevisions(string.Format("GUID IN ({0})", CH.GuidFilterFromList(revisionGuids)), options);
+      RegisterRevisionsInCache(revisions);
+      return revisions;
     }
 
     public VaultItemRevisionList CacheRevisions(VaultItemList items)
@@ -101,11 +101,11 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     public VaultItemList CacheItems(List<string> itemGuids, bool includeRevisions)
     {
       if (itemGuids.Count == 0) { return new VaultItemList(); }
-      VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
+      VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
       // Includes the latest and effective latest revisions, which CacheRevisions(VaultItemList)
       // later reads through EffectiveRevision.
-      if (includeRevisions) { r.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); r.Add(VaultRequestOption.IncludeLatestItemRevision); }
-      VaultItemList items = vault.GetItems(string.Format("GUID IN ({0})", CH.GuidFilterFromList(itemGuids)), r);
+      if (includeRevisions) { options.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); options.Add(VaultRequestOption.IncludeLatestItemRevision); }
+      VaultItemList items = vault.GetItems(string.Format("GUID IN ({0})", CH.GuidFilterFromList(itemGuids)), options);
       RegisterItemsInCache(items);
       return items;
     }
@@ -119,9 +119,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       {
         throw new ApplicationException("Limit of folders (<50) to be acquired in one request is exceeded. Try to choose folder with lower position in folder tree.");
       }
-      VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
-      if (includeRevisions) { r.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); r.Add(VaultRequestOption.IncludeLatestItemRevision); }
-      VaultItemList items = vault.GetItems(string.Format("FolderGUID IN ({0})", CH.GuidFilterFromList(folders.ToGuidList())), r);
+      VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
+      if (includeRevisions) { options.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); options.Add(VaultRequestOption.IncludeLatestItemRevision); }
+      VaultItemList items = vault.GetItems(string.Format("FolderGUID IN ({0})", CH.GuidFilterFromList(folders.ToGuidList())), options);
       RegisterItemsInCache(items);
       RegisterFolderChilds(items);
       return items;
