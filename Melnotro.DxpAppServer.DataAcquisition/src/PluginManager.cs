@@ -57,17 +57,17 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         private void LoadAllFiltersFromAssembly(Assembly pluginAssembly)
         {
             var types = pluginAssembly.GetTypes();            
-            foreach (var t in types)
+            foreach (var type in types)
             {
                 // Only concrete types that implement the interface directly or by inheritance
                 // qualify; each needs a public parameterless constructor for Activator.
-                if (!t.IsAbstract && t.GetInterfaces().Contains(typeof(IAcquisitionFilter)))
+                if (!type.IsAbstract && type.GetInterfaces().Contains(typeof(IAcquisitionFilter)))
                 {
-                    IAcquisitionFilter f = (IAcquisitionFilter)Activator.CreateInstance(t);
+                    IAcquisitionFilter filter = (IAcquisitionFilter)Activator.CreateInstance(type);
                     // Filters with an empty guid are silently skipped.
-                    if (OnLoadFilter != null && !string.IsNullOrEmpty(f.Guid))
+                    if (OnLoadFilter != null && !string.IsNullOrEmpty(filter.Guid))
                     {
-                        OnLoadFilter(f);
+                        OnLoadFilter(filter);
                     }                    
                 }
             }

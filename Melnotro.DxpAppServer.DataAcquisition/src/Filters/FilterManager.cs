@@ -145,11 +145,11 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
             // A missing file gives default settings, so a first run registers without a settings
             // file on disk.
-            var s = LoadFilterFromFile(GetFilterSettingFileName(filter.Guid));
+            var settings = LoadFilterFromFile(GetFilterSettingFileName(filter.Guid));
             // Settings and filter are added to both dictionaries only after the load succeeds; a
             // bad XML file throws and leaves neither entry.
-            s.Assign(filter);
-            FilterSettings.Add(filter.Guid, s);
+            settings.Assign(filter);
+            FilterSettings.Add(filter.Guid, settings);
             FiltersDict.Add(filter.Guid, filter);
         }
 
