@@ -332,10 +332,10 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         {
             if (File.Exists(settingFile))
             {
-                using (FileStream writer = new FileStream(settingFile, FileMode.Open, FileAccess.Read))
+                using (FileStream reader = new FileStream(settingFile, FileMode.Open, FileAccess.Read))
                 {
-                    serverDefaults = (List<AcquisitionServerDefault>)xmlSaver.Deserialize(writer);
-                    writer.Close();
+                    serverDefaults = (List<AcquisitionServerDefault>)xmlSaver.Deserialize(reader);
+                    reader.Close();
                 }
                 RegisterDefaultsInByLists();
                 return true;

@@ -216,8 +216,8 @@ namespace Melnotro.DxpAppServer.DataAcquisition
                     || obj.Kind != AcquisitionNodeKind.Revision)
                     continue;
 
-                var item = obj as AcquisitionNodeRevision;
-                VaultItemRevision revision = item.TargetVaultData;
+                var revisionNode = obj as AcquisitionNodeRevision;
+                VaultItemRevision revision = revisionNode.TargetVaultData;
                 var contentType = revision.ContentTypeGUID;
                 List<VaultItemRevision> typeItems;
                 if (!itemsToProcess.TryGetValue(contentType, out typeItems))
@@ -327,13 +327,13 @@ namespace Melnotro.DxpAppServer.DataAcquisition
             /// </summary>
             public void Download(VaultFileCache vaultCache, Dictionary<string, string> revisions)
             {
-                Parallel.ForEach(revisions, targetSourcePair =>
+                Parallel.ForEach(revisions, sourceTargetPair =>
                     {
-                        string filename = Path.Combine(destPath, targetSourcePair.Value, "data.zip");
+                        string filename = Path.Combine(destPath, sourceTargetPair.Value, "data.zip");
                         Directory.CreateDirectory(Path.GetDirectoryName(filename));
 
                         //no files downloaded
-                        if (!vaultCache.TryGetRevisionFile(targetSourcePair.Key, filename) && !File.Exists(filename))
+                        if (!vaultCache.TryGetRevisionFile(sourceTargetPair.Key, filename) && !File.Exists(filename))
                         {
                             throw new ApplicationException("Could not get revision file with VaultFileCache.");
                         }
