@@ -145,13 +145,13 @@ namespace Melnotro.DxpAppServer.DataAcquisition
         private string CreateFolderTree(string folderPath, IVault targetVault, AcquisitionServerDefault folderDefaults)
         {
             string parentFolderGuid = string.Empty;
-            string FolderPathGuid = string.Empty;
+            string folderHridPath = string.Empty;
             List<string> folderNameList = folderPath.Split(new [] {'\\'}, StringSplitOptions.RemoveEmptyEntries).ToList();
             for (int i = 0; i < folderNameList.Count; i++)
             {
                 string separator = i == folderNameList.Count - 1 ? string.Empty : @"\";
-                // used to store folder GUID if created
-                string folderGuid = string.Empty;
+                // used to store folder HRID if created
+                string folderHrid = string.Empty;
              
                 // Root folders may store their parent as empty or NULL, so both are matched.
                 // Single quotes are doubled so names and GUIDs stay literal inside the query.
@@ -181,16 +181,16 @@ namespace Melnotro.DxpAppServer.DataAcquisition
                     targetVault.AddFolder(aFolder);
                     // The new folder's GUID becomes the parent for the next level.
                     parentFolderGuid = aFolder.GUID;
-                    folderGuid = aFolder.HRID;
+                    folderHrid = aFolder.HRID;
                 }
                 else
                 {
                     parentFolderGuid = existedFolders[0].GUID;
-                    folderGuid = existedFolders[0].HRID;
+                    folderHrid = existedFolders[0].HRID;
                 }
                 
                 // Builds an HRID path, e.g. "[ContentCart]\Components"; it is not returned.
-                FolderPathGuid += folderGuid + separator;
+                folderHridPath += folderHrid + separator;
             }
             // After the loop this holds the GUID of the last level, which is the folder items are
             // placed in.
