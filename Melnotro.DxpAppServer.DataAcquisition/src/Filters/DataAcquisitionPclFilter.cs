@@ -77,21 +77,21 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
             {
                 // Each pricing row is one price break of one supplier item of one manufacturer
                 // item, so rows are grouped by MItem guid then SItem guid.
-                var pcList = sourceCatalog.GetPricingDetails("", pclFile.PartGuidList);
+                var pricingDetails = sourceCatalog.GetPricingDetails("", pclFile.PartGuidList);
                 var batch = new CATBatchedItemList();
                 var miItems = new Dictionary<string, MItemInfo>();
 
-                foreach (var pic in pcList)
+                foreach (var pricingItem in pricingDetails)
                 {
                     MItemInfo mi = null;
-                    if (!miItems.TryGetValue(pic.MItem_GUID, out mi))
+                    if (!miItems.TryGetValue(pricingItem.MItem_GUID, out mi))
                     {
-                        mi = new MItemInfo(pic);
-                        miItems.Add(pic.MItem_GUID, mi);
+                        mi = new MItemInfo(pricingItem);
+                        miItems.Add(pricingItem.MItem_GUID, mi);
                     }
                     // Two rows with the same supplier item and break quantity make Dictionary.Add
                     // throw in ImportPricing.
-                    mi.ImportSItem(pic);
+                    mi.ImportSItem(pricingItem);
                 }
 
                 CATBatchedItem bi;
@@ -128,9 +128,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
                 // The part list is rebuilt from the batch, so it lists target catalog guids, one
                 // per distinct manufacturer item, in batch order.
                 pclFile.PartGuidList.Clear();
-                foreach(var bii in batch)
+                foreach(var batchedItem in batch)
                 {
-                    pclFile.PartGuidList.Add(bii.BatchedMItem.MItem.GUID);
+                    pclFile.PartGuidList.Add(batchedItem.BatchedMItem.MItem.GUID);
                 }
             }
 
