@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melnotro.Sdk.DxpAppServer;
-using CH = Melnotro.Sdk.DxpAppServer.VaultTypesHelper;
 using VS = Melnotro.Sdk.DxpAppServer.VaultServiceProxy;
 using IVault = Melnotro.Sdk.DxpAppServer.IVault;
 
@@ -36,7 +35,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     {
       // The GUID list goes into one "GUID IN (...)" filter, so all folders come back in a single
       // request.
-      VaultFolderList folders = vault.GetFolders(string.Format("GUID IN ({0})", CH.GuidFilterFromList(folderGuids)), null);
+      VaultFolderList folders = vault.GetFolders(string.Format("GUID IN ({0})", VaultTypesHelper.GuidFilterFromList(folderGuids)), null);
       RegisterFoldersInCache(folders);
       return folders;
     }
@@ -45,7 +44,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     {
       List<string> folderGuids = new List<string>();
       foreach (VaultFolder folder in folders) { folderGuids.Add(folder.GUID); }
-      VaultFolderList childFolders = vault.GetFolders(string.Format("ParentFolderGUID IN ({0})", CH.GuidFilterFromList(folderGuids)), null);
+      VaultFolderList childFolders = vault.GetFolders(string.Format("ParentFolderGUID IN ({0})", VaultTypesHelper.GuidFilterFromList(folderGuids)), null);
       RegisterFoldersInCache(childFolders);
       foreach (VaultFolder folder in childFolders) { resultList.Add(folder); }
       // Recursion is depth-first by level. Each call sends one query for all folders of the
@@ -60,7 +59,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       // asks for them.
       VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeRevisionLifeCycleState);
       if (includeParams) { options.Add(VaultRequestOption.IncludeParameters); }
-      VaultItemRevisionList revisions = vault.GetItemRevisions(string.Format("GUID IN ({0})", CH.GuidFilterFromList(revisionGuids)), options);
+      VaultItemRevisionList revisions = vault.GetItemRevisions(string.Format("GUID IN ({0})", VaultTypesHelper.GuidFilterFromList(revisionGuids)), options);
       RegisterRevisionsInCache(revisions);
       return revisions;
     }
@@ -72,7 +71,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       {
         // No server call here. The revision comes from data already on the item, which needs the
         // revision options that CacheItems adds when includeRevisions is true.
-        VaultItemRevision revision = CH.EffectiveRevision(item);
+        VaultItemRevision revision = VaultTypesHelper.EffectiveRevision(item);
         revisions.Add(revision);
       }
       RegisterRevisionsInCache(revisions);
@@ -86,7 +85,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       if (revisionGuids.Count == 0) { return new VaultItemRevisionLinkList(); }
       // ORDER BY keeps links with the same parent together in the result. RegisterRevisionChilds
       // groups by parent either way.
-      VaultItemRevisionLinkList links = vault.GetItemRevisionLinks(string.Format("ParentItemRevisionGUID IN ({0}) ORDER BY ParentItemRevisionGUID", CH.GuidFilterFromList(revisionGuids)), null);
+      VaultItemRevisionLinkList links = vault.GetItemRevisionLinks(string.Format("ParentItemRevisionGUID IN ({0}) ORDER BY ParentItemRevisionGUID", VaultTypesHelper.GuidFilterFromList(revisionGuids)), null);
       RegisterRevisionChilds(links);
       return links;
     }
@@ -105,7 +104,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       // Includes the latest and effective latest revisions, which CacheRevisions(VaultItemList)
       // later reads through EffectiveRevision.
       if (includeRevisions) { options.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); options.Add(VaultRequestOption.IncludeLatestItemRevision); }
-      VaultItemList items = vault.GetItems(string.Format("GUID IN ({0})", CH.GuidFilterFromList(itemGuids)), options);
+      VaultItemList items = vault.GetItems(string.Format("GUID IN ({0})", VaultTypesHelper.GuidFilterFromList(itemGuids)), options);
       RegisterItemsInCache(items);
       return items;
     }
@@ -121,7 +120,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       }
       VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
       if (includeRevisions) { options.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); options.Add(VaultRequestOption.IncludeLatestItemRevision); }
-      VaultItemList items = vault.GetItems(string.Format("FolderGUID IN ({0})", CH.GuidFilterFromList(folders.ToGuidList())), options);
+      VaultItemList items = vault.GetItems(string.Format("FolderGUID IN ({0})", VaultTypesHelper.GuidFilterFromList(folders.ToGuidList())), options);
       RegisterItemsInCache(items);
       RegisterFolderChilds(items);
       return items;
@@ -144,7 +143,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     public VaultItemLinkList CacheItemLinks(List<string> itemGuids)
     {
       if (itemGuids.Count == 0) { return new VaultItemLinkList(); }
-      VaultItemLinkList links = vault.GetItemLinks(string.Format("ParentItemGUID IN ({0}) ORDER BY ParentItemGUID", CH.GuidFilterFromList(itemGuids)), null);
+      VaultItemLinkList links = vault.GetItemLinks(string.Format("ParentItemGUID IN ({0}) ORDER BY ParentItemGUID", VaultTypesHelper.GuidFilterFromList(itemGuids)), null);
       RegisterItemLinksInCache(links);
       RegisterItemChilds(links);
       return links;
