@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melnotro.Sdk.DxpAppServer;
-using CH = Melnotro.Sdk.DxpAppServer.VaultTypesHelper;
 using VS = Melnotro.Sdk.DxpAppServer.VaultServiceProxy;
 using IVault = Melnotro.Sdk.DxpAppServer.IVault;
 
@@ -36,16 +35,16 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     {
       // The GUID list goes into one "GUID IN (...)" filter, so all folders come back in a single
       // request.
-      VaultFolderList f = vault.GetFolders(string.Format("GUID IN ({0})", CH.GuidFilterFromList(folderGuids)), null);
-      RegisterFoldersInCache(f);
-      return f;
+      VaultFolderList folders = vault.GetFolders(string.Format("GUID IN ({0})", VaultTypesHelper.GuidFilterFromList(folderGuids)), null);
+      RegisterFoldersInCache(folders);
+      return folders;
     }
 
     public void CacheChildFolders(VaultFolderList folders, bool recursive, VaultFolderList resultList)
     {
       List<string> folderGuids = new List<string>();
       foreach (VaultFolder folder in folders) { folderGuids.Add(folder.GUID); }
-      VaultFolderList childFolders = vault.GetFolders(string.Format("ParentFolderGUID IN ({0})", CH.GuidFilterFromList(folderGuids)), null);
+      VaultFolderList childFolders = vault.GetFolders(string.Format("ParentFolderGUID IN ({0})", VaultTypesHelper.GuidFilterFromList(folderGuids)), null);
       RegisterFoldersInCache(childFolders);
       foreach (VaultFolder folder in childFolders) { resultList.Add(folder); }
       // Recursion is depth-first by level. Each call sends one query for all folders of the
@@ -58,11 +57,11 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       if (revisionGuids.Count == 0) { return new VaultItemRevisionList(); }
       // Revision life-cycle state is always requested. Parameters are added only when the caller
       // asks for them.
-      VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeRevisionLifeCycleState);
-      if (includeParams) { r.Add(VaultRequestOption.IncludeParameters); }
-      VaultItemRevisionList l = vault.GetItemRevisions(string.Format("GUID IN ({0})", CH.GuidFilterFromList(revisionGuids)), r);
-      RegisterRevisionsInCache(l);
-      return l;
+      VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeRevisionLifeCycleState);
+      if (includeParams) { options.Add(VaultRequestOption.IncludeParameters); }
+      VaultItemRevisionList revisions = vault.GetItemRevisions(string.Format("GUID IN ({0})", VaultTypesHelper.GuidFilterFromList(revisionGuids)), options);
+      RegisterRevisionsInCache(revisions);
+      return revisions;
     }
 
     public VaultItemRevisionList CacheRevisions(VaultItemList items)
@@ -72,7 +71,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       {
         // No server call here. The revision comes from data already on the item, which needs the
         // revision options that CacheItems adds when includeRevisions is true.
-        VaultItemRevision revision = CH.EffectiveRevision(item);
+        VaultItemRevision revision = VaultTypesHelper.EffectiveRevision(item);
         revisions.Add(revision);
       }
       RegisterRevisionsInCache(revisions);
@@ -86,7 +85,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       if (revisionGuids.Count == 0) { return new VaultItemRevisionLinkList(); }
       // ORDER BY keeps links with the same parent together in the result. RegisterRevisionChilds
       // groups by parent either way.
-      VaultItemRevisionLinkList links = vault.GetItemRevisionLinks(string.Format("ParentItemRevisionGUID IN ({0}) ORDER BY ParentItemRevisionGUID", CH.GuidFilterFromList(revisionGuids)), null);
+      VaultItemRevisionLinkList links = vault.GetItemRevisionLinks(string.Format("ParentItemRevisionGUID IN ({0}) ORDER BY ParentItemRevisionGUID", VaultTypesHelper.GuidFilterFromList(revisionGuids)), null);
       RegisterRevisionChilds(links);
       return links;
     }
@@ -101,11 +100,11 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     public VaultItemList CacheItems(List<string> itemGuids, bool includeRevisions)
     {
       if (itemGuids.Count == 0) { return new VaultItemList(); }
-      VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
+      VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
       // Includes the latest and effective latest revisions, which CacheRevisions(VaultItemList)
       // later reads through EffectiveRevision.
-      if (includeRevisions) { r.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); r.Add(VaultRequestOption.IncludeLatestItemRevision); }
-      VaultItemList items = vault.GetItems(string.Format("GUID IN ({0})", CH.GuidFilterFromList(itemGuids)), r);
+      if (includeRevisions) { options.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); options.Add(VaultRequestOption.IncludeLatestItemRevision); }
+      VaultItemList items = vault.GetItems(string.Format("GUID IN ({0})", VaultTypesHelper.GuidFilterFromList(itemGuids)), options);
       RegisterItemsInCache(items);
       return items;
     }
@@ -119,9 +118,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition
       {
         throw new ApplicationException("Limit of folders (<50) to be acquired in one request is exceeded. Try to choose folder with lower position in folder tree.");
       }
-      VaultRequestOptions r = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
-      if (includeRevisions) { r.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); r.Add(VaultRequestOption.IncludeLatestItemRevision); }
-      VaultItemList items = vault.GetItems(string.Format("FolderGUID IN ({0})", CH.GuidFilterFromList(folders.ToGuidList())), r);
+      VaultRequestOptions options = new VaultRequestOptions(VaultRequestOption.IncludeLifeCycleState, VaultRequestOption.IncludeRevisionLifeCycleState);
+      if (includeRevisions) { options.Add(VaultRequestOption.IncludeEffectiveLatestItemRevision); options.Add(VaultRequestOption.IncludeLatestItemRevision); }
+      VaultItemList items = vault.GetItems(string.Format("FolderGUID IN ({0})", VaultTypesHelper.GuidFilterFromList(folders.ToGuidList())), options);
       RegisterItemsInCache(items);
       RegisterFolderChilds(items);
       return items;
@@ -144,7 +143,7 @@ namespace Melnotro.DxpAppServer.DataAcquisition
     public VaultItemLinkList CacheItemLinks(List<string> itemGuids)
     {
       if (itemGuids.Count == 0) { return new VaultItemLinkList(); }
-      VaultItemLinkList links = vault.GetItemLinks(string.Format("ParentItemGUID IN ({0}) ORDER BY ParentItemGUID", CH.GuidFilterFromList(itemGuids)), null);
+      VaultItemLinkList links = vault.GetItemLinks(string.Format("ParentItemGUID IN ({0}) ORDER BY ParentItemGUID", VaultTypesHelper.GuidFilterFromList(itemGuids)), null);
       RegisterItemLinksInCache(links);
       RegisterItemChilds(links);
       return links;

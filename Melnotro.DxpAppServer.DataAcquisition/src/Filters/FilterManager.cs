@@ -145,19 +145,18 @@ namespace Melnotro.DxpAppServer.DataAcquisition.Filters
 
             // A missing file gives default settings, so a first run registers without a settings
             // file on disk.
-            var s = LoadFilterFromFile(GetFilterSettingFileName(filter.Guid));
+            var settings = LoadFilterFromFile(GetFilterSettingFileName(filter.Guid));
             // Settings and filter are added to both dictionaries only after the load succeeds; a
             // bad XML file throws and leaves neither entry.
-            s.Assign(filter);
-            FilterSettings.Add(filter.Guid, s);
+            settings.Assign(filter);
+            FilterSettings.Add(filter.Guid, settings);
             FiltersDict.Add(filter.Guid, filter);
         }
 
         private static string GetFilterSettingFileName(string guid)
         {
             // For example guid "ABC" gives "<settingPath>\ABC.xml".
-            var file = Path.Combine(settingPath, string.Format("{0}.xml", guid));
-            return file;
+            return Path.Combine(settingPath, string.Format("{0}.xml", guid));
         }
 
         private static void RegisterDataFilter(string contentTypeGuid, IAcquisitionFilterData filter)
