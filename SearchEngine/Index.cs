@@ -147,7 +147,7 @@ namespace SearchEngine
                             break;
                         }
                     default:
-                        throw new ArgumentException(string.Format("Invalid field type '{0}'", schemaField.FieldType.ToString()));
+                        throw new ArgumentException(string.Format(Strings.cInvalidFieldType, schemaField.FieldType.ToString()));
                 }
 
                 if (schemaField.IsKey)
@@ -345,7 +345,7 @@ namespace SearchEngine
                 case FieldType.Unknown:
                     return SortFieldType.CUSTOM;
                 default:
-                    throw new ArgumentException(string.Format("Invalid field type '{0}'", fieldType.ToString()));
+                    throw new ArgumentException(string.Format(Strings.cInvalidFieldType, fieldType.ToString()));
             }
         }
 
@@ -446,7 +446,7 @@ namespace SearchEngine
             StringBuilder builder = new StringBuilder();
 
             if (fieldsToSearchIn == null)
-                throw new InvalidOperationException("Search fields are not set");
+                throw new InvalidOperationException(Strings.cMissingSearchFields);
 
             List<string> terms = SplitTerms(queryText);
 
@@ -503,7 +503,7 @@ namespace SearchEngine
                     string[] values = filterField.Value.Split(',');
                     return new StringFieldCacheTermsFilter(filterField.Name, values);
                 default:
-                    throw new ArgumentException(string.Format("Invalid field type for filtering '{0}'", schemaField.Name));
+                    throw new ArgumentException(string.Format(Strings.cInvalidFilterField, schemaField.Name));
             }
         }
 
@@ -574,25 +574,25 @@ namespace SearchEngine
             foreach (SchemaField field in schema.Fields)
             {
                 if (Extensions.IsStringNullOrEmpty(field.Name))
-                    throw new InvalidOperationException("Field must have name");
+                    throw new InvalidOperationException(Strings.FieldMustHaveName);
 
                 if (field.IsKey)
                 {
                     if (keyField != null)
-                        throw new InvalidDataException(string.Format("Key field already defined in field '{0}. Duplicate field is '{1}'", keyField.Name, field.Name));
+                        throw new InvalidDataException(string.Format(Strings.KeyFieldAlreadyDefined, keyField.Name, field.Name));
 
                     if (field.Index == FieldIndex.NoIndex)
-                        throw new ArgumentException(string.Format("Key field must be indexed", field.Name));
+                        throw new ArgumentException(string.Format(Strings.cKeyFieldMustBeIndexed, field.Name));
 
                     keyField = field;
                 }
 
                 if ((field.FieldType == FieldType.IntegerType || field.FieldType == FieldType.DoubleType || field.FieldType == FieldType.DateTimeType) && field.Vector != FieldTermVector.NoVector)
-                    throw new ArgumentException(string.Format("Numeric fields cannot be vectored. Error in field '{0}'", field.Name));
+                    throw new ArgumentException(string.Format(Strings.cInvalidNumericFieldVector, field.Name));
             }
 
             if (keyField == null)
-                throw new InvalidDataException("Key field is not defined in schema");
+                throw new InvalidDataException(Strings.KeyIsNotDefined);
         }
 
         private string BuildSearchQueryStr(string queryText, DocumentField[] Filters)
