@@ -661,7 +661,7 @@ namespace SearchEngine
                 BooleanQuery booleanQuery = new BooleanQuery();
 
                 queryText = "+" + queryText.Replace(" ", " +");
-                QueryParser qp = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", analyzer);
+                QueryParser qp = CreateQueryParser(LUCENE_VERSION, Extensions.c_field_Text, analyzer);
                 booleanQuery.Add(qp.Parse(queryText), Occur.MUST);
 
                 if (Filters != null)
@@ -683,7 +683,7 @@ namespace SearchEngine
                     Dictionary<string, BooleanQuery> number_q = new Dictionary<string, BooleanQuery>();
                     foreach (DocumentField f in Filters)
                     {
-                        Query subq = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", ka).Parse(
+                        Query subq = CreateQueryParser(LUCENE_VERSION, Extensions.c_field_Text, ka).Parse(
                                                 f.Name + ":\"" + QueryParser.Escape(f.Value) + "\"");
                         if (fn_counter[f.Name] < 2)
                         {
@@ -947,7 +947,7 @@ namespace SearchEngine
                         foreach (ScoreDoc hit in hits)
                         {
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
-                            IIndexableField fld = hitDoc.GetField("FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB");
+                            IIndexableField fld = hitDoc.GetField(Extensions.c_field_FolderGUID);
                             if (fld == null) continue;
 
                             if (folders.ContainsKey(fld.GetStringValue()))
@@ -962,7 +962,7 @@ namespace SearchEngine
                         ScoredDocument sdc = new ScoredDocument();
                         sdc.Fields = new DocumentField[2];
                         sdc.Fields[0] = new DocumentField();
-                        sdc.Fields[0].Name = "FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB";
+                        sdc.Fields[0].Name = Extensions.c_field_FolderGUID;
                         sdc.Fields[0].Value = item.Key;
                         sdc.Fields[1] = new DocumentField();
                         sdc.Fields[1].Name = "Count";
@@ -999,7 +999,7 @@ namespace SearchEngine
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
 
                             foreach (IIndexableField FCD in hitDoc.Fields)
-                                if (FCD.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53") && !(request.IgnoredFacet(FCD.Name)))
+                                if (FCD.Name.Contains(Extensions.c_facet_suffix) && !(request.IgnoredFacet(FCD.Name)))
                                 {
                                     Dictionary<string, int> actualCounters;
                                     if (facetDic.ContainsKey(FCD.Name)) actualCounters = facetDic[FCD.Name];
@@ -1065,7 +1065,7 @@ namespace SearchEngine
             List<Facet> fct = new List<Facet>();
 
             foreach (SchemaField field in schema.Fields)
-                if (field.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53")) fct.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
+                if (field.Name.Contains(Extensions.c_facet_suffix)) fct.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
 
             response = new QueryResponseClass();
             response.FacetedCounters = fct.ToArray();
