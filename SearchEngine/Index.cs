@@ -79,11 +79,11 @@ namespace SearchEngine
             ValidateSchema();
         }
 
-        public static QueryParser CreateQueryParser(LuceneVersion matchVersion, string f, Analyzer a)
+        public static QueryParser CreateQueryParser(LuceneVersion matchVersion, string defaultField, Analyzer analyzer)
         {
-            QueryParser p = new QueryParser(matchVersion, f, a);
-            p.AllowLeadingWildcard = allowStartWildcards;
-            return p;
+            QueryParser parser = new QueryParser(matchVersion, defaultField, analyzer);
+            parser.AllowLeadingWildcard = allowStartWildcards;
+            return parser;
         }
 
         /// <summary>
@@ -119,9 +119,9 @@ namespace SearchEngine
                             luceneDocument.Add(numericField);
 
                             string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                            string tmp = field.Value.Replace(".", separator).Replace(",", separator);
+                            string localizedValue = field.Value.Replace(".", separator).Replace(",", separator);
 
-                            numericField.SetDoubleValue(double.Parse(tmp));
+                            numericField.SetDoubleValue(double.Parse(localizedValue));
 
                             break;
                         }
@@ -132,9 +132,9 @@ namespace SearchEngine
                             luceneDocument.Add(numericField);
 
                             string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                            string tmp = field.Value.Replace(".", separator).Replace(",", separator);
+                            string localizedValue = field.Value.Replace(".", separator).Replace(",", separator);
 
-                            numericField.SetDoubleValue(double.Parse(tmp));
+                            numericField.SetDoubleValue(double.Parse(localizedValue));
 
                             break;
                         }
@@ -598,7 +598,7 @@ namespace SearchEngine
         private string BuildSearchQueryStr(string queryText, DocumentField[] Filters)
         {
             // prepend all terms with '+'
-            string s = "+" + queryText.Replace(" ", " +");
+            string queryString = "+" + queryText.Replace(" ", " +");
 
             if (Filters != null)
             {
@@ -614,26 +614,26 @@ namespace SearchEngine
                     fn_counter.Add(f.Name, 1);
                 }
 
-                Dictionary<string, string> number_q = new Dictionary<string, string>();
+                Dictionary<string, string> orQueries = new Dictionary<string, string>();
                 foreach (DocumentField f in Filters)
                 {
-                    string tmp_str = f.Name + ":\"" + f.Value + "\"";
+                    string fieldClause = f.Name + ":\"" + f.Value + "\"";
                     if (fn_counter[f.Name] < 2)
                     {
-                        s = s + " AND " + tmp_str;
+                        queryString = queryString + " AND " + fieldClause;
                         continue;
                     }
 
                     // more than one item per filter name, adding as OR compare
-                    if (!number_q.ContainsKey(f.Name)) number_q.Add(f.Name, tmp_str);
-                    else number_q[f.Name] += " OR " + tmp_str;
+                    if (!orQueries.ContainsKey(f.Name)) orQueries.Add(f.Name, fieldClause);
+                    else orQueries[f.Name] += " OR " + fieldClause;
                 }
 
-                foreach (string v in number_q.Values)
-                    s = s + " AND (" + v + ")";
+                foreach (string v in orQueries.Values)
+                    queryString = queryString + " AND (" + v + ")";
             }
 
-            return s;
+            return queryString;
         }
 
         private CachedQuery BuildSearchQueryEx(string queryText, DocumentField[] Filters, int maxCount)
@@ -667,7 +667,7 @@ namespace SearchEngine
                 if (Filters != null)
                 {
                     // Prepare dictionary with field names and number of their values in query
-                    Analyzer ka = new KeywordAnalyzer();
+                    Analyzer keywordAnalyzer = new KeywordAnalyzer();
                     Dictionary<string, int> fn_counter = new Dictionary<string, int>();
 
                     foreach (DocumentField f in Filters)
@@ -680,10 +680,10 @@ namespace SearchEngine
                         fn_counter.Add(f.Name, 1);
                     }
 
-                    Dictionary<string, BooleanQuery> number_q = new Dictionary<string, BooleanQuery>();
+                    Dictionary<string, BooleanQuery> orQueries = new Dictionary<string, BooleanQuery>();
                     foreach (DocumentField f in Filters)
                     {
-                        Query subq = CreateQueryParser(LUCENE_VERSION, Extensions.c_field_Text, ka).Parse(
+                        Query subq = CreateQueryParser(LUCENE_VERSION, Extensions.c_field_Text, keywordAnalyzer).Parse(
                                                 f.Name + ":\"" + QueryParser.Escape(f.Value) + "\"");
                         if (fn_counter[f.Name] < 2)
                         {
@@ -692,11 +692,11 @@ namespace SearchEngine
                         }
 
                         // more than one item per filter name, adding OR compare to special buckle
-                        if (!number_q.ContainsKey(f.Name)) number_q.Add(f.Name, new BooleanQuery());
-                        number_q[f.Name].Add(subq, Occur.SHOULD);
+                        if (!orQueries.ContainsKey(f.Name)) orQueries.Add(f.Name, new BooleanQuery());
+                        orQueries[f.Name].Add(subq, Occur.SHOULD);
                     }
 
-                    foreach (BooleanQuery v in number_q.Values)
+                    foreach (BooleanQuery v in orQueries.Values)
                         booleanQuery.Add(v, Occur.MUST);
                 }
                 CachedQuery new_q = new CachedQuery { Query = booleanQuery, HitCount = 1 };
@@ -912,35 +912,35 @@ namespace SearchEngine
             {
                 IndexSearcher searcher = new IndexSearcher(GetIndexReader());
                 Sort sorting = CreateSort(request.SortFields);
-                CachedQuery qu = BuildSearchQueryEx(request.Query, request.Filters, request.MaxCount);
+                CachedQuery cachedQuery = BuildSearchQueryEx(request.Query, request.Filters, request.MaxCount);
 
                 ScoreDoc[] hits;
                 int maxCount = request.MaxCount == 0 ? int.MaxValue : request.MaxCount;
 
                 if (sorting == null)
                 {
-                    hits = qu.cache_nonsorted_hits;
+                    hits = cachedQuery.cache_nonsorted_hits;
                     if (hits == null)
                     {
-                        hits = searcher.Search(qu.Query, maxCount).ScoreDocs;
-                        qu.cache_nonsorted_hits = hits;
+                        hits = searcher.Search(cachedQuery.Query, maxCount).ScoreDocs;
+                        cachedQuery.cache_nonsorted_hits = hits;
                     }
                 }
                 else
                 {
-                    hits = searcher.Search(qu.Query, null, maxCount, sorting, true, false).ScoreDocs;
+                    hits = searcher.Search(cachedQuery.Query, null, maxCount, sorting, true, false).ScoreDocs;
                 }
                 response = new QueryResponseClass();
                 response.Total = hits.Length;
                 response.CatOnly = request.CatOnly;
                 response.NoFacetRecalc = request.NoFacetRecalc;
 
-                FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(qu.Query);
+                FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(cachedQuery.Query);
                 List<ScoredDocument> documents = new List<ScoredDocument>();
 
                 if (request.CatOnly)
                 {
-                    Dictionary<string, int> folders = qu.cache_folders;
+                    Dictionary<string, int> folders = cachedQuery.cache_folders;
                     if (folders == null)
                     {
                         folders = new Dictionary<string, int>();
@@ -954,20 +954,20 @@ namespace SearchEngine
                                 folders[fld.GetStringValue()]++;
                             else folders.Add(fld.GetStringValue(), 1);
                         }
-                        qu.cache_folders = folders;
+                        cachedQuery.cache_folders = folders;
                     }
 
                     foreach (var item in folders)
                     {
-                        ScoredDocument sdc = new ScoredDocument();
-                        sdc.Fields = new DocumentField[2];
-                        sdc.Fields[0] = new DocumentField();
-                        sdc.Fields[0].Name = Extensions.c_field_FolderGUID;
-                        sdc.Fields[0].Value = item.Key;
-                        sdc.Fields[1] = new DocumentField();
-                        sdc.Fields[1].Name = "Count";
-                        sdc.Fields[1].Value = item.Value.ToString();
-                        documents.Add(sdc);
+                        ScoredDocument folderDocument = new ScoredDocument();
+                        folderDocument.Fields = new DocumentField[2];
+                        folderDocument.Fields[0] = new DocumentField();
+                        folderDocument.Fields[0].Name = Extensions.c_field_FolderGUID;
+                        folderDocument.Fields[0].Value = item.Key;
+                        folderDocument.Fields[1] = new DocumentField();
+                        folderDocument.Fields[1].Name = "Count";
+                        folderDocument.Fields[1].Value = item.Value.ToString();
+                        documents.Add(folderDocument);
                     }
                 }
                 else
@@ -989,7 +989,7 @@ namespace SearchEngine
                 // Send it only if GroupAware is requested
                 if (request.GroupAware && response.Documents.Length > 0 && !request.CatOnly && !request.NoFacetRecalc)
                 {
-                    List<Facet> cached_fct = qu.cache_facets;
+                    List<Facet> cached_fct = cachedQuery.cache_facets;
                     if (cached_fct == null)
                     {
                         Dictionary<string, Dictionary<string, int>> facetDic = new Dictionary<string, Dictionary<string, int>>();
@@ -998,24 +998,24 @@ namespace SearchEngine
                         {
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
 
-                            foreach (IIndexableField FCD in hitDoc.Fields)
-                                if (FCD.Name.Contains(Extensions.c_facet_suffix) && !(request.IgnoredFacet(FCD.Name)))
+                            foreach (IIndexableField field in hitDoc.Fields)
+                                if (field.Name.Contains(Extensions.c_facet_suffix) && !(request.IgnoredFacet(field.Name)))
                                 {
                                     Dictionary<string, int> actualCounters;
-                                    if (facetDic.ContainsKey(FCD.Name)) actualCounters = facetDic[FCD.Name];
+                                    if (facetDic.ContainsKey(field.Name)) actualCounters = facetDic[field.Name];
                                     else
                                     {
                                         if (facetDic.Count >= c_max_facetsPerQuery) break;
                                         actualCounters = new Dictionary<string, int>();
-                                        facetDic.Add(FCD.Name, actualCounters);
+                                        facetDic.Add(field.Name, actualCounters);
                                     }
 
-                                    if (actualCounters.ContainsKey(FCD.GetStringValue()))
-                                        actualCounters[FCD.GetStringValue()]++;
+                                    if (actualCounters.ContainsKey(field.GetStringValue()))
+                                        actualCounters[field.GetStringValue()]++;
                                     else
                                     {
                                         if (actualCounters.Count < c_max_hitsPerFacet)
-                                            actualCounters.Add(FCD.GetStringValue(), 1);
+                                            actualCounters.Add(field.GetStringValue(), 1);
                                     }
                                 }
                             if (facetDic.Count >= c_max_facetsPerQuery) break;
@@ -1039,7 +1039,7 @@ namespace SearchEngine
                             cached_fct.Add(f);
                         }
 
-                        qu.cache_facets = cached_fct;
+                        cachedQuery.cache_facets = cached_fct;
                     }
                     response.FacetedCounters = cached_fct.ToArray();
                 }
@@ -1062,13 +1062,13 @@ namespace SearchEngine
         /// </summary>
         public void FetchAllParameters(QueryRequestClass request, out QueryResponseClass response)
         {
-            List<Facet> fct = new List<Facet>();
+            List<Facet> facets = new List<Facet>();
 
             foreach (SchemaField field in schema.Fields)
-                if (field.Name.Contains(Extensions.c_facet_suffix)) fct.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
+                if (field.Name.Contains(Extensions.c_facet_suffix)) facets.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
 
             response = new QueryResponseClass();
-            response.FacetedCounters = fct.ToArray();
+            response.FacetedCounters = facets.ToArray();
         }
 
         /// <summary>
