@@ -41,9 +41,7 @@ namespace SearchEngine
 
         public static SchemaField GetSchemaFieldByName(this List<SchemaField> fields, string name, bool canCreate)
         {
-            SchemaField field = FindSchemaFieldByName(fields, name, canCreate);
-
-            return field;
+            return FindSchemaFieldByName(fields, name, canCreate);
         }
 
         public static Boolean IsStringNullOrEmpty(String data)

@@ -472,9 +472,7 @@ namespace SearchEngine
                 builder.Append(")");
             }
 
-            string result = builder.ToString();
-
-            return result;
+            return builder.ToString();
         }
 
         private Filter CreateFilterForDocumentField(DocumentField filterField)
@@ -699,8 +697,7 @@ namespace SearchEngine
                     foreach (BooleanQuery v in orQueries.Values)
                         booleanQuery.Add(v, Occur.MUST);
                 }
-                CachedQuery new_q = new CachedQuery { Query = booleanQuery, HitCount = 1 };
-                cachedQuery = new_q;
+                cachedQuery = new CachedQuery { Query = booleanQuery, HitCount = 1 };
 
                 lock (q_cache)
                 {
