@@ -70,8 +70,8 @@ namespace SearchIndexQueue
 
         private void DeliverDocument(string docbody)
         {
-            JavaScriptSerializer _json = new JavaScriptSerializer();
-            EDSDocument doc = _json.Deserialize<EDSDocument>(docbody);
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            EDSDocument doc = serializer.Deserialize<EDSDocument>(docbody);
 
             switch (doc.ObjectType.ToLower())
             {
@@ -157,17 +157,17 @@ namespace SearchIndexQueue
         #region Soap interface
         private void ReadEvents()
         {
-            XmlElement  r = newdoc("ReadEvents");
-            addnode(r, "MessageCount", poolSize.ToString());
-            addnode(r, "ListenerName", listenerName);
-            addnode(r, "XAppId", XAppId);
-            addnode(r, "XAppName", XAppName);
-            addnode(r, "ComputerName", PCName);
+            XmlElement  request = newdoc("ReadEvents");
+            addnode(request, "MessageCount", poolSize.ToString());
+            addnode(request, "ListenerName", listenerName);
+            addnode(request, "XAppId", XAppId);
+            addnode(request, "XAppName", XAppName);
+            addnode(request, "ComputerName", PCName);
 
-            XmlDocument rv = client.Invoke(r);
-            if (rv.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1)
+            XmlDocument response = client.Invoke(request);
+            if (response.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1)
             {
-                ProcessEDSMessages(rv.GetElementsByTagName("Messages"));
+                ProcessEDSMessages(response.GetElementsByTagName("Messages"));
             }
         }
 
@@ -175,32 +175,32 @@ namespace SearchIndexQueue
         {
             if (notifyEventIds.Count > 0)
             {
-                XmlElement r = newdoc("ProcessEvents");
-                XmlElement ids = addnode(r, "MessageIds");
+                XmlElement request = newdoc("ProcessEvents");
+                XmlElement ids = addnode(request, "MessageIds");
                 foreach (string eachid in notifyEventIds)
                     addnode(ids, "item", eachid);
-                XmlDocument rv = client.Invoke(r);
-                if (rv.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1)
+                XmlDocument response = client.Invoke(request);
+                if (response.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1)
                     notifyEventIds.Clear();
             }
         }
 
         private bool RegisterEventChannel()
         {
-            XmlElement r = newdoc("RegisterEventChannel"); 
-            addnode(r, "ChannelName", channelName);
-            XmlDocument rv = client.Invoke(r);
-            return (rv.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1);
+            XmlElement request = newdoc("RegisterEventChannel"); 
+            addnode(request, "ChannelName", channelName);
+            XmlDocument response = client.Invoke(request);
+            return (response.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1);
         }
 
         private bool RegisterEventListener()
         {
-            XmlElement r = newdoc("RegisterEventListener");
-            addnode(r, "ListenerName", listenerName);
-            XmlElement chs = addnode(r, "ChannelNames");
-            addnode(chs, "item", channelName);
-            XmlDocument rv = client.Invoke(r);
-            return (rv.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1);
+            XmlElement request = newdoc("RegisterEventListener");
+            addnode(request, "ListenerName", listenerName);
+            XmlElement channelNames = addnode(request, "ChannelNames");
+            addnode(channelNames, "item", channelName);
+            XmlDocument response = client.Invoke(request);
+            return (response.GetElementsByTagName("SOAP-ENV:FaultCode").Count < 1);
         }
 
         private bool checkRegistration()
@@ -242,7 +242,7 @@ namespace SearchIndexQueue
                 {
                     if (string.IsNullOrEmpty(ProfileName)) ProfileName = "MelnotroLive";
                     ProfileName = ("[" + ProfileName + "]").ToLower();
-                    bool Flag = false;
+                    bool inProfile = false;
                     List<string> lines = 
                         new List<string>(
                             System.IO.File.ReadAllText("C:\\Cynovio\\System\\LocalCredentials.ini")
@@ -250,8 +250,8 @@ namespace SearchIndexQueue
                     foreach (string line in lines)
                     {
                         string xline = line.Replace("\r", "");
-                        if (!Flag)
-                            Flag = xline.ToLower() == ProfileName;
+                        if (!inProfile)
+                            inProfile = xline.ToLower() == ProfileName;
                         else
                         {
                             if (xline.StartsWith("["))
