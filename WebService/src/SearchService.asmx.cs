@@ -18,9 +18,8 @@ namespace WebService
     {
         private string GetRequestDetails()
         {
-            HttpContext c = HttpContext.Current;
-            HttpRequest r = c.Request;
-            return string.Format ("User ip address {0}, user host {1}", r.UserHostAddress,r.UserHostName );
+            HttpRequest request = HttpContext.Current.Request;
+            return string.Format ("User ip address {0}, user host {1}", request.UserHostAddress,request.UserHostName );
         }
         [WebMethod]
         public bool AddIndex(string indexName, Schema schema)
