@@ -115,7 +115,7 @@ namespace WebService
             }
             else
             {
-                request.FieldsToSearchIn = new string[] { "TextC623975962814A5FAAD7FA1CD85DA0DB" };
+                request.FieldsToSearchIn = new string[] { SearchEngine.Extensions.c_field_Text };
 
                 Manager.Instance.QueryEx(indexName, request, out response);
             }
