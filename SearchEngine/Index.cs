@@ -79,11 +79,11 @@ namespace SearchEngine
             ValidateSchema();
         }
 
-        public static QueryParser CreateQueryParser(LuceneVersion matchVersion, string f, Analyzer a)
+        public static QueryParser CreateQueryParser(LuceneVersion matchVersion, string defaultField, Analyzer analyzer)
         {
-            QueryParser p = new QueryParser(matchVersion, f, a);
-            p.AllowLeadingWildcard = allowStartWildcards;
-            return p;
+            QueryParser parser = new QueryParser(matchVersion, defaultField, analyzer);
+            parser.AllowLeadingWildcard = allowStartWildcards;
+            return parser;
         }
 
         /// <summary>
@@ -119,9 +119,9 @@ namespace SearchEngine
                             luceneDocument.Add(numericField);
 
                             string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                            string tmp = field.Value.Replace(".", separator).Replace(",", separator);
+                            string localizedValue = field.Value.Replace(".", separator).Replace(",", separator);
 
-                            numericField.SetDoubleValue(double.Parse(tmp));
+                            numericField.SetDoubleValue(double.Parse(localizedValue));
 
                             break;
                         }
@@ -132,9 +132,9 @@ namespace SearchEngine
                             luceneDocument.Add(numericField);
 
                             string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                            string tmp = field.Value.Replace(".", separator).Replace(",", separator);
+                            string localizedValue = field.Value.Replace(".", separator).Replace(",", separator);
 
-                            numericField.SetDoubleValue(double.Parse(tmp));
+                            numericField.SetDoubleValue(double.Parse(localizedValue));
 
                             break;
                         }
@@ -147,7 +147,7 @@ namespace SearchEngine
                             break;
                         }
                     default:
-                        throw new ArgumentException(string.Format("Invalid field type '{0}'", schemaField.FieldType.ToString()));
+                        throw new ArgumentException(string.Format(Strings.cInvalidFieldType, schemaField.FieldType.ToString()));
                 }
 
                 if (schemaField.IsKey)
@@ -345,7 +345,7 @@ namespace SearchEngine
                 case FieldType.Unknown:
                     return SortFieldType.CUSTOM;
                 default:
-                    throw new ArgumentException(string.Format("Invalid field type '{0}'", fieldType.ToString()));
+                    throw new ArgumentException(string.Format(Strings.cInvalidFieldType, fieldType.ToString()));
             }
         }
 
@@ -446,7 +446,7 @@ namespace SearchEngine
             StringBuilder builder = new StringBuilder();
 
             if (fieldsToSearchIn == null)
-                throw new InvalidOperationException("Search fields are not set");
+                throw new InvalidOperationException(Strings.cMissingSearchFields);
 
             List<string> terms = SplitTerms(queryText);
 
@@ -472,9 +472,7 @@ namespace SearchEngine
                 builder.Append(")");
             }
 
-            string result = builder.ToString();
-
-            return result;
+            return builder.ToString();
         }
 
         private Filter CreateFilterForDocumentField(DocumentField filterField)
@@ -503,7 +501,7 @@ namespace SearchEngine
                     string[] values = filterField.Value.Split(',');
                     return new StringFieldCacheTermsFilter(filterField.Name, values);
                 default:
-                    throw new ArgumentException(string.Format("Invalid field type for filtering '{0}'", schemaField.Name));
+                    throw new ArgumentException(string.Format(Strings.cInvalidFilterField, schemaField.Name));
             }
         }
 
@@ -574,31 +572,31 @@ namespace SearchEngine
             foreach (SchemaField field in schema.Fields)
             {
                 if (Extensions.IsStringNullOrEmpty(field.Name))
-                    throw new InvalidOperationException("Field must have name");
+                    throw new InvalidOperationException(Strings.FieldMustHaveName);
 
                 if (field.IsKey)
                 {
                     if (keyField != null)
-                        throw new InvalidDataException(string.Format("Key field already defined in field '{0}. Duplicate field is '{1}'", keyField.Name, field.Name));
+                        throw new InvalidDataException(string.Format(Strings.KeyFieldAlreadyDefined, keyField.Name, field.Name));
 
                     if (field.Index == FieldIndex.NoIndex)
-                        throw new ArgumentException(string.Format("Key field must be indexed", field.Name));
+                        throw new ArgumentException(string.Format(Strings.cKeyFieldMustBeIndexed, field.Name));
 
                     keyField = field;
                 }
 
                 if ((field.FieldType == FieldType.IntegerType || field.FieldType == FieldType.DoubleType || field.FieldType == FieldType.DateTimeType) && field.Vector != FieldTermVector.NoVector)
-                    throw new ArgumentException(string.Format("Numeric fields cannot be vectored. Error in field '{0}'", field.Name));
+                    throw new ArgumentException(string.Format(Strings.cInvalidNumericFieldVector, field.Name));
             }
 
             if (keyField == null)
-                throw new InvalidDataException("Key field is not defined in schema");
+                throw new InvalidDataException(Strings.KeyIsNotDefined);
         }
 
         private string BuildSearchQueryStr(string queryText, DocumentField[] Filters)
         {
             // prepend all terms with '+'
-            string s = "+" + queryText.Replace(" ", " +");
+            string queryString = "+" + queryText.Replace(" ", " +");
 
             if (Filters != null)
             {
@@ -614,26 +612,26 @@ namespace SearchEngine
                     fn_counter.Add(f.Name, 1);
                 }
 
-                Dictionary<string, string> number_q = new Dictionary<string, string>();
+                Dictionary<string, string> orQueries = new Dictionary<string, string>();
                 foreach (DocumentField f in Filters)
                 {
-                    string tmp_str = f.Name + ":\"" + f.Value + "\"";
+                    string fieldClause = f.Name + ":\"" + f.Value + "\"";
                     if (fn_counter[f.Name] < 2)
                     {
-                        s = s + " AND " + tmp_str;
+                        queryString = queryString + " AND " + fieldClause;
                         continue;
                     }
 
                     // more than one item per filter name, adding as OR compare
-                    if (!number_q.ContainsKey(f.Name)) number_q.Add(f.Name, tmp_str);
-                    else number_q[f.Name] += " OR " + tmp_str;
+                    if (!orQueries.ContainsKey(f.Name)) orQueries.Add(f.Name, fieldClause);
+                    else orQueries[f.Name] += " OR " + fieldClause;
                 }
 
-                foreach (string v in number_q.Values)
-                    s = s + " AND (" + v + ")";
+                foreach (string v in orQueries.Values)
+                    queryString = queryString + " AND (" + v + ")";
             }
 
-            return s;
+            return queryString;
         }
 
         private CachedQuery BuildSearchQueryEx(string queryText, DocumentField[] Filters, int maxCount)
@@ -661,13 +659,13 @@ namespace SearchEngine
                 BooleanQuery booleanQuery = new BooleanQuery();
 
                 queryText = "+" + queryText.Replace(" ", " +");
-                QueryParser qp = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", analyzer);
+                QueryParser qp = CreateQueryParser(LUCENE_VERSION, Extensions.c_field_Text, analyzer);
                 booleanQuery.Add(qp.Parse(queryText), Occur.MUST);
 
                 if (Filters != null)
                 {
                     // Prepare dictionary with field names and number of their values in query
-                    Analyzer ka = new KeywordAnalyzer();
+                    Analyzer keywordAnalyzer = new KeywordAnalyzer();
                     Dictionary<string, int> fn_counter = new Dictionary<string, int>();
 
                     foreach (DocumentField f in Filters)
@@ -680,10 +678,10 @@ namespace SearchEngine
                         fn_counter.Add(f.Name, 1);
                     }
 
-                    Dictionary<string, BooleanQuery> number_q = new Dictionary<string, BooleanQuery>();
+                    Dictionary<string, BooleanQuery> orQueries = new Dictionary<string, BooleanQuery>();
                     foreach (DocumentField f in Filters)
                     {
-                        Query subq = CreateQueryParser(LUCENE_VERSION, "TextC623975962814A5FAAD7FA1CD85DA0DB", ka).Parse(
+                        Query subq = CreateQueryParser(LUCENE_VERSION, Extensions.c_field_Text, keywordAnalyzer).Parse(
                                                 f.Name + ":\"" + QueryParser.Escape(f.Value) + "\"");
                         if (fn_counter[f.Name] < 2)
                         {
@@ -692,15 +690,14 @@ namespace SearchEngine
                         }
 
                         // more than one item per filter name, adding OR compare to special buckle
-                        if (!number_q.ContainsKey(f.Name)) number_q.Add(f.Name, new BooleanQuery());
-                        number_q[f.Name].Add(subq, Occur.SHOULD);
+                        if (!orQueries.ContainsKey(f.Name)) orQueries.Add(f.Name, new BooleanQuery());
+                        orQueries[f.Name].Add(subq, Occur.SHOULD);
                     }
 
-                    foreach (BooleanQuery v in number_q.Values)
+                    foreach (BooleanQuery v in orQueries.Values)
                         booleanQuery.Add(v, Occur.MUST);
                 }
-                CachedQuery new_q = new CachedQuery { Query = booleanQuery, HitCount = 1 };
-                cachedQuery = new_q;
+                cachedQuery = new CachedQuery { Query = booleanQuery, HitCount = 1 };
 
                 lock (q_cache)
                 {
@@ -912,62 +909,62 @@ namespace SearchEngine
             {
                 IndexSearcher searcher = new IndexSearcher(GetIndexReader());
                 Sort sorting = CreateSort(request.SortFields);
-                CachedQuery qu = BuildSearchQueryEx(request.Query, request.Filters, request.MaxCount);
+                CachedQuery cachedQuery = BuildSearchQueryEx(request.Query, request.Filters, request.MaxCount);
 
                 ScoreDoc[] hits;
                 int maxCount = request.MaxCount == 0 ? int.MaxValue : request.MaxCount;
 
                 if (sorting == null)
                 {
-                    hits = qu.cache_nonsorted_hits;
+                    hits = cachedQuery.cache_nonsorted_hits;
                     if (hits == null)
                     {
-                        hits = searcher.Search(qu.Query, maxCount).ScoreDocs;
-                        qu.cache_nonsorted_hits = hits;
+                        hits = searcher.Search(cachedQuery.Query, maxCount).ScoreDocs;
+                        cachedQuery.cache_nonsorted_hits = hits;
                     }
                 }
                 else
                 {
-                    hits = searcher.Search(qu.Query, null, maxCount, sorting, true, false).ScoreDocs;
+                    hits = searcher.Search(cachedQuery.Query, null, maxCount, sorting, true, false).ScoreDocs;
                 }
                 response = new QueryResponseClass();
                 response.Total = hits.Length;
                 response.CatOnly = request.CatOnly;
                 response.NoFacetRecalc = request.NoFacetRecalc;
 
-                FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(qu.Query);
+                FieldQuery fieldQuery = new FastVectorHighlighter(true, true).GetFieldQuery(cachedQuery.Query);
                 List<ScoredDocument> documents = new List<ScoredDocument>();
 
                 if (request.CatOnly)
                 {
-                    Dictionary<string, int> folders = qu.cache_folders;
+                    Dictionary<string, int> folders = cachedQuery.cache_folders;
                     if (folders == null)
                     {
                         folders = new Dictionary<string, int>();
                         foreach (ScoreDoc hit in hits)
                         {
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
-                            IIndexableField fld = hitDoc.GetField("FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB");
+                            IIndexableField fld = hitDoc.GetField(Extensions.c_field_FolderGUID);
                             if (fld == null) continue;
 
                             if (folders.ContainsKey(fld.GetStringValue()))
                                 folders[fld.GetStringValue()]++;
                             else folders.Add(fld.GetStringValue(), 1);
                         }
-                        qu.cache_folders = folders;
+                        cachedQuery.cache_folders = folders;
                     }
 
                     foreach (var item in folders)
                     {
-                        ScoredDocument sdc = new ScoredDocument();
-                        sdc.Fields = new DocumentField[2];
-                        sdc.Fields[0] = new DocumentField();
-                        sdc.Fields[0].Name = "FolderGUIDC623975962814A5FAAD7FA1CD85DA0DB";
-                        sdc.Fields[0].Value = item.Key;
-                        sdc.Fields[1] = new DocumentField();
-                        sdc.Fields[1].Name = "Count";
-                        sdc.Fields[1].Value = item.Value.ToString();
-                        documents.Add(sdc);
+                        ScoredDocument folderDocument = new ScoredDocument();
+                        folderDocument.Fields = new DocumentField[2];
+                        folderDocument.Fields[0] = new DocumentField();
+                        folderDocument.Fields[0].Name = Extensions.c_field_FolderGUID;
+                        folderDocument.Fields[0].Value = item.Key;
+                        folderDocument.Fields[1] = new DocumentField();
+                        folderDocument.Fields[1].Name = "Count";
+                        folderDocument.Fields[1].Value = item.Value.ToString();
+                        documents.Add(folderDocument);
                     }
                 }
                 else
@@ -989,7 +986,7 @@ namespace SearchEngine
                 // Send it only if GroupAware is requested
                 if (request.GroupAware && response.Documents.Length > 0 && !request.CatOnly && !request.NoFacetRecalc)
                 {
-                    List<Facet> cached_fct = qu.cache_facets;
+                    List<Facet> cached_fct = cachedQuery.cache_facets;
                     if (cached_fct == null)
                     {
                         Dictionary<string, Dictionary<string, int>> facetDic = new Dictionary<string, Dictionary<string, int>>();
@@ -998,24 +995,24 @@ namespace SearchEngine
                         {
                             Lucene.Net.Documents.Document hitDoc = searcher.Doc(hit.Doc);
 
-                            foreach (IIndexableField FCD in hitDoc.Fields)
-                                if (FCD.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53") && !(request.IgnoredFacet(FCD.Name)))
+                            foreach (IIndexableField field in hitDoc.Fields)
+                                if (field.Name.Contains(Extensions.c_facet_suffix) && !(request.IgnoredFacet(field.Name)))
                                 {
                                     Dictionary<string, int> actualCounters;
-                                    if (facetDic.ContainsKey(FCD.Name)) actualCounters = facetDic[FCD.Name];
+                                    if (facetDic.ContainsKey(field.Name)) actualCounters = facetDic[field.Name];
                                     else
                                     {
                                         if (facetDic.Count >= c_max_facetsPerQuery) break;
                                         actualCounters = new Dictionary<string, int>();
-                                        facetDic.Add(FCD.Name, actualCounters);
+                                        facetDic.Add(field.Name, actualCounters);
                                     }
 
-                                    if (actualCounters.ContainsKey(FCD.GetStringValue()))
-                                        actualCounters[FCD.GetStringValue()]++;
+                                    if (actualCounters.ContainsKey(field.GetStringValue()))
+                                        actualCounters[field.GetStringValue()]++;
                                     else
                                     {
                                         if (actualCounters.Count < c_max_hitsPerFacet)
-                                            actualCounters.Add(FCD.GetStringValue(), 1);
+                                            actualCounters.Add(field.GetStringValue(), 1);
                                     }
                                 }
                             if (facetDic.Count >= c_max_facetsPerQuery) break;
@@ -1039,7 +1036,7 @@ namespace SearchEngine
                             cached_fct.Add(f);
                         }
 
-                        qu.cache_facets = cached_fct;
+                        cachedQuery.cache_facets = cached_fct;
                     }
                     response.FacetedCounters = cached_fct.ToArray();
                 }
@@ -1062,13 +1059,13 @@ namespace SearchEngine
         /// </summary>
         public void FetchAllParameters(QueryRequestClass request, out QueryResponseClass response)
         {
-            List<Facet> fct = new List<Facet>();
+            List<Facet> facets = new List<Facet>();
 
             foreach (SchemaField field in schema.Fields)
-                if (field.Name.Contains("DD420E8DDD8B445E911A0601BB2B6D53")) fct.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
+                if (field.Name.Contains(Extensions.c_facet_suffix)) facets.Add(new Facet() { FacetName = field.Name, TotalHitCount = -1 });
 
             response = new QueryResponseClass();
-            response.FacetedCounters = fct.ToArray();
+            response.FacetedCounters = facets.ToArray();
         }
 
         /// <summary>
