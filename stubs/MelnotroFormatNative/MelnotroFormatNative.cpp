@@ -1,12 +1,13 @@
 /*
  * Stand-in for the native file-format library MelnotroFormatNative.dll that
- * Melnotro.Sdk.FormatToolkit's MelnotroDesignerParser P/Invokes: the real library cannot be had. It reads and writes a plain
- * text format instead of the real binary files: UTF-8, one record per line, "Type|Key=Value|...",
- * with '\' escaping '|', '\' and newlines ("\n"). The first record is the document (SchLib, SchDoc,
- * PcbLib); the later ones are its objects, numbered from 0; "Owner=<n>" names an object's owner.
- * Keys are the member names without Get/Set (VaultGuid, ItemGuid, Color, Layer, ...); unknown keys
- * are kept in order. The objects are COM objects (one vtable per interface of
- * Melnotro.Sdk.FormatToolkit, slots that no caller uses return E_NOTIMPL), which Mono wraps; strings are BSTRs as Mono allocates them.
+ * Melnotro.Sdk.FormatToolkit's MelnotroDesignerParser P/Invokes: the real library cannot be had.
+ * It reads and writes a plain text format instead of the real binary files: UTF-8, one record per
+ * line, "Type|Key=Value|...", with '\' escaping '|', '\' and newlines ("\n"). The first record is
+ * the document (SchLib, SchDoc, PcbLib); the later ones are its objects, numbered from 0;
+ * "Owner=<n>" names an object's owner. Keys are the member names without Get/Set (VaultGuid,
+ * ItemGuid, Color, Layer, ...); unknown keys are kept in order. The objects are COM objects (one
+ * vtable per interface of Melnotro.Sdk.FormatToolkit, slots that no caller uses return E_NOTIMPL),
+ * which Mono wraps; strings are BSTRs as Mono allocates them.
  * Built by Melnotro.Sdk.FormatToolkit's csproj with g++ into libMelnotroFormatNative.so.
  */
 #include <atomic>
