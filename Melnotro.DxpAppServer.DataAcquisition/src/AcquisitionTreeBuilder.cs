@@ -431,8 +431,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 				ExpandRevisionNode(GetRevisionNode(itemNode));
 			}
 			var itemLinks = GetItemLinksNodes(itemNode);
+			var expandLinks = CanExpandLinks(itemNode);
 			foreach (var itemLink in itemLinks) {
-				if (CanExpandLinks(itemNode)) ExpandItemLinkNode(itemLink);
+				if (expandLinks) ExpandItemLinkNode(itemLink);
 			}
 		}
 		private void ExpandItemLinkNode(AcquisitionNodeItemLink itemLink) {
@@ -448,8 +449,9 @@ namespace Melnotro.DxpAppServer.DataAcquisition {
 				ExpandItemNode(GetItemNode(itemRevisionNode));
 			}
 			var revLinks = GetRevisionLinksNodes(itemRevisionNode);
+			var expandLinks = CanExpandLinks(itemRevisionNode);
 			foreach (var revLink in revLinks) {
-				if (CanExpandLinks(itemRevisionNode)) ExpandRevisionLinkNode(revLink);
+				if (expandLinks) ExpandRevisionLinkNode(revLink);
 			}
 		}
 		private void ProcessTargets(AcquisitionTree tree) {
